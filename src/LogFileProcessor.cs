@@ -8,6 +8,7 @@ using ICSharpCode.SharpZipLib.GZip;
 using EllaVanLib;
 using LogonReporter;
 using System.Diagnostics;
+using EventFilesProcessing = LogonReporter.EventFilesProcessing;
 
 /// <summary>
 /// Reads the collected event files and passes each record to the report rewriters.

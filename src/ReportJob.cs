@@ -494,7 +494,7 @@ using LogonReporter.EventFilesProcessing;
 			// filter object.
 			string fp = System.Environment.GetEnvironmentVariable(
                     Strings.temp,
-                    EnvironmentVariableTarget.User);
+                    EnvironmentVariableTarget.User) ?? Path.GetTempPath();
             fp = Path.Combine(fp, Strings.xmlFile);
             XmlUtility.WriteToFile(ResourceStrings.GetMessage63(), fp);			
 			EventCollectorLib.Filters filter = new EventCollectorLib.FiltersClass();

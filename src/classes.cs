@@ -256,9 +256,8 @@ sealed class OmitFilter : LogonReporter.EventProcessing.IEventOmiter
                             if (matchResult.Groups == null || matchResult.Groups.Count < 2)
                                 break; 
                             
-                            // Group 1 holds the captured field name, so what gets stored is that
-                            // name and not the text after "=".
-                            string value = matchResult.Groups[1].Value.Trim();
+                            // Group 2 holds the pattern after "=".
+                            string value = matchResult.Groups[2].Value.Trim();
                             
                             if (!omitedFields.ContainsKey(omitList)) 
                                 omitedFields[omitList] = new StringCollection();

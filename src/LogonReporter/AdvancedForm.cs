@@ -88,6 +88,11 @@ namespace LogonReporter
         private Label label29;
         private Label label34;
 
+        public AdvancedForm()
+        {
+            InitializeComponent();
+        }
+
         #region Dispose
 
         /// <summary>
@@ -1004,9 +1009,9 @@ namespace LogonReporter
                 logon.Service = ToAuditType(serviceFailureCheckBox.Checked, serviceSuccessfulCheckBox.Checked);
                 logon.Unlock = ToAuditType(unlockFailureCheckBox.Checked, unlockSuccesfulCheckBox.Checked);
                 logon.NetworkCleartext = ToAuditType(networkCleartextFailureCheckBox.Checked, networkCleartextSuccesfulCheckBox.Checked);
-                logon.NewCredentials = ToAuditType(cachedInteractiveFailureCheckBox.Checked, cachedInteractiveSuccesfulCheckBox.Checked);
+                logon.NewCredentials = ToAuditType(newCredentialsFailureCheckBox.Checked, newCredentialsSuccesfulCheckBox.Checked);
                 logon.RemoteInteractive = ToAuditType(remoteInteractiveFailureCheckBox.Checked, remoteInteractiveSuccesfulCheckBox.Checked);
-                logon.CachedInteractive = ToAuditType(newCredentialsFailureCheckBox.Checked, newCredentialsSuccesfulCheckBox.Checked);
+                logon.CachedInteractive = ToAuditType(cachedInteractiveFailureCheckBox.Checked, cachedInteractiveSuccesfulCheckBox.Checked);
                 configuration.Logon = logon;
 
                 // The Session End tab offers only a success option, so each logoff entry is either
@@ -1051,12 +1056,12 @@ namespace LogonReporter
                 unlockSuccesfulCheckBox.Checked = HasAudit(value.Logon.Unlock, AuditType.Failure);
                 networkCleartextFailureCheckBox.Checked = HasAudit(value.Logon.NetworkCleartext, AuditType.Successful);
                 networkCleartextSuccesfulCheckBox.Checked = HasAudit(value.Logon.NetworkCleartext, AuditType.Failure);
-                cachedInteractiveFailureCheckBox.Checked = HasAudit(value.Logon.NewCredentials, AuditType.Successful);
-                cachedInteractiveSuccesfulCheckBox.Checked = HasAudit(value.Logon.NewCredentials, AuditType.Failure);
+                cachedInteractiveFailureCheckBox.Checked = HasAudit(value.Logon.CachedInteractive, AuditType.Successful);
+                cachedInteractiveSuccesfulCheckBox.Checked = HasAudit(value.Logon.CachedInteractive, AuditType.Failure);
                 remoteInteractiveFailureCheckBox.Checked = HasAudit(value.Logon.RemoteInteractive, AuditType.Successful);
                 remoteInteractiveSuccesfulCheckBox.Checked = HasAudit(value.Logon.RemoteInteractive, AuditType.Failure);
-                newCredentialsFailureCheckBox.Checked = HasAudit(value.Logon.CachedInteractive, AuditType.Successful);
-                newCredentialsSuccesfulCheckBox.Checked = HasAudit(value.Logon.CachedInteractive, AuditType.Failure);
+                newCredentialsFailureCheckBox.Checked = HasAudit(value.Logon.NewCredentials, AuditType.Successful);
+                newCredentialsSuccesfulCheckBox.Checked = HasAudit(value.Logon.NewCredentials, AuditType.Failure);
 
                 // Only the Successful bit is read for logoff entries. A Failure bit in the loaded
                 // configuration is ignored and is dropped the next time the getter runs.

@@ -9,7 +9,6 @@ using System.Xml.Serialization;
 using ICSharpCode.SharpZipLib.Zip;
 
 using EllaVanLib.HTML;
-using EllaVanLib.DMPPDF;
 using RepositoryLib;
 using System.Runtime.CompilerServices;
 
@@ -404,6 +403,14 @@ namespace LogonReporter
         private string[] columnHeaders;
         private ICollection<LogonReporter.EventProcessing.NLREventRecord> events;
 
+        public EventReport(ICollection<LogonReporter.EventProcessing.NLREventRecord> events)
+        {
+            this.events = events;
+            // In the order GetEventRowData fills the cells.
+            columnHeaders = new string[] { "Computer", "User", "Date", "Target computer", "Logon type", "Description" };
+            str = getSummaryTableContent();
+        }
+
         #region ToString
 
 
@@ -486,8 +493,7 @@ namespace LogonReporter
 
     /// <summary>
     /// Copies an event file, writing only records that pass both the omit check and the analyzer
-    /// match. If the omit list is empty, nothing is written at all, so the target file gets no
-    /// records.
+    /// match. With an empty omit list every record passes the omit check.
     /// </summary>
     sealed class FilteringEventRewriter : LogonReporter.EventFilesProcessing.EventRewriter
     {
@@ -519,13 +525,12 @@ namespace LogonReporter
         {
             LogonReporter.EventProcessing.NLREventRecord record = LogonReporter.EventProcessing.NLREventRecord.Parse(eventRecordString);
 
-            // The analyzer is only consulted after IsRecordFit accepts the record, so records
+            // The analyzer is only consulted after the omit check accepts the record, so records
             // rejected by the omit check are never analyzed.
-            if (!omiter.IsOmitListEmpty())
+            if (omiter.IsOmitListEmpty() || omiter.IsRecordFit(record))
             {
-                if (omiter.IsRecordFit(record))
-                    if (analizer.IsRecordMatch(record))
-                        WriteEventRecord(eventRecordString);
+                if (analizer.IsRecordMatch(record))
+                    WriteEventRecord(eventRecordString);
             }
         }
     }

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using NetWrixLib;
+using EllaVanLib;
 using RepositoryLib;
 using System.Data.SqlClient;
 using System.Diagnostics;

@@ -30,6 +30,10 @@ namespace LogonReporter
                     return "Unlock";
                 case LogonType.RemoteInteractive:
                     return "RemoteInteractive";
+                case LogonType.CachedRemoteInteractive:
+                    return "CachedRemoteInteractive";
+                case LogonType.CachedUnlock:
+                    return "CachedUnlock";
                 default:
                     throw new ArgumentException("Unknown type of argument");
             }

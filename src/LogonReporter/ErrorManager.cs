@@ -95,10 +95,9 @@ namespace LogonReporter
             // Walks backward so removing an entry does not skip the next one.
             for (int cnt = _reported_errors.Count - 1; cnt > -1; cnt--)
             {
-                // Only the day of month is compared, so an entry dated the same day in an earlier
-                // month is kept. Entries from other days are dropped only once the current time of
-                // day has reached time_to_report; before that they still suppress repeats.
-                if (_reported_errors[cnt].DateTime.Day != DateTime.Now.Day)
+                // Entries from other days are dropped only once the current time of day has reached
+                // time_to_report; before that they still suppress repeats.
+                if (_reported_errors[cnt].DateTime.Date != DateTime.Now.Date)
                 {
                     if (DateTime.Now.TimeOfDay >= time_to_report) _reported_errors.Remove(_reported_errors[cnt]);
                 }

@@ -3,6 +3,7 @@ using System.Text;
 using System.IO;
 using System.Globalization;
 using NetWrixLib;
+using EllaVanLib;
 
 namespace LogonReporter
 {
@@ -44,7 +45,7 @@ namespace LogonReporter
         uint finalRecordsBlock = 0x38;
 
         /// <summary>
-        /// One instance, filled in place by every SaveEvent call and read by WriteRecord.
+        /// The record of the last SaveEvent call, read by WriteRecord. Each call starts a new one.
         /// </summary>
         LogonReporter.EventProcessing.NLREventRecord record = new LogonReporter.EventProcessing.NLREventRecord();
 
@@ -122,7 +123,7 @@ namespace LogonReporter
             bool source = false,time = false, eventCode = false;
             bool eventID = false, eventType = false, category = false;
             bool eventSource = false, eventComputer = false, ESID = false;
-
+            record = new LogonReporter.EventProcessing.NLREventRecord();
 
             for (int i = 0; i < l; i++)
             {
@@ -137,7 +138,7 @@ namespace LogonReporter
                     {
                         source = true;
                     }
-                    else if (!time && String.Compare("TI", 0, strRecord, Nstart, 3, true) == 0)
+                    else if (!time && String.Compare("TI", 0, strRecord, Nstart, 2, true) == 0)
                     {
                         UInt32.TryParse(val, NumberStyles.AllowHexSpecifier, null, out record.TimeWritten);
                         record.TimeGenereted = record.TimeWritten;

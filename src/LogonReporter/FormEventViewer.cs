@@ -8,6 +8,7 @@ using System.IO;
 
 using Microsoft.Win32;
 using NetWrixLib;
+using EllaVanLib;
 
 namespace LogonReporter
 {

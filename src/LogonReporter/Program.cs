@@ -10,6 +10,7 @@ namespace LogonReporter
 	using LogonReporter;
 	using Microsoft.Win32;
 	using NetWrixLib;
+	using EllaVanLib;
 	using NetWrixLib.TaskScheduler;
 	using RepositoryLib;
 	#endregion
@@ -39,6 +40,11 @@ namespace LogonReporter
 		public static string WorkFolder = GetGlobalWorkingPath();
 		public static int TraceLevel = 0;
 		public static bool IsFullVersion = AD_Utils.IsFullVersion(ProductCode);
+		/// <summary>
+		/// The vendor and product key prefixes that Main reads TraceLevel under.
+		/// </summary>
+		public static string UpdaterRegKeyUsers = StringDecoder.LookupString(732146413);
+		public static string UpdaterRegKeyDefs = StringDecoder.LookupString(732146356);
 		#endregion
 
 		private static string GetGlobalWorkingPath()

@@ -20,6 +20,17 @@ namespace LogonReporter.EventFilesProcessing
         private string _currentWorkFileName;
         private Dictionary<string, string> _movingFilesMap;
 
+        public AdevtReducer(IEventOmiter omiter)
+        {
+            _omiter = omiter;
+            // The event IDs whose logon type FilterFactory.GetFilterType reads from an insertion
+            // string; their strings are padded so that the analyzer's index is always there.
+            _increaseISEventIDs = new List<uint> { 528, 529, 530, 531, 532, 533, 534, 535, 536, 537, 538, 539, 540, 4624, 4625, 4634 };
+            // The user-initiated logoffs.
+            _updateUILogoffISEventIDs = new List<uint> { 551, 4647 };
+            _movingFilesMap = new Dictionary<string, string>();
+        }
+
         protected override string CreateTargetFileName(string fileName)
         {
             return fileName + ".adevtred";
@@ -43,9 +54,6 @@ namespace LogonReporter.EventFilesProcessing
         // line - string from input event file(*.adevt). Some Windows event reports.
         public override void ProcessEventRecord(string line)
         {
-            // When the omit list is empty, nothing is written, so the rewritten file holds only
-            // the leading blank line.
-            if (_omiter.IsOmitListEmpty()) return;
             NLREventRecord record = NLREventRecord.Parse(line);
 
             // The line is rewritten before filtering, so the written record carries the padded
@@ -53,8 +61,8 @@ namespace LogonReporter.EventFilesProcessing
             if (_increaseISEventIDs.Contains(record.EventID)) EncreaseIS(record, ref line);
             if (_updateUILogoffISEventIDs.Contains(record.EventID)) UpdateUserInitiativeLogoffIS(record, ref line);
 
-            // filter out if needed
-            if (_omiter.IsRecordFit(record))
+            // filter out if needed; an empty omit list keeps every record
+            if (_omiter.IsOmitListEmpty() || _omiter.IsRecordFit(record))
             {
                 WriteEventRecord(line);
             }
