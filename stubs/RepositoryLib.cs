@@ -62,26 +62,11 @@ namespace RepositoryLib
         {
             foreach (string file in Directory.GetFiles(folder))
             {
+                string computer, category;
+                uint last;
                 DateTime end;
-                if (TryGetEnd(file, out end) && end < before.ToUniversalTime())
+                if (TryParseEventFileName(file, out computer, out category, out last, out end) && end < before.ToUniversalTime())
                     File.Delete(file);
-            }
-        }
-
-        static bool TryGetEnd(string file, out DateTime end)
-        {
-            string computer, category;
-            uint first, last;
-            DateTime start;
-            try
-            {
-                ParseEventFileName(Path.GetFileName(file), out computer, out category, out first, out start, out last, out end);
-                return true;
-            }
-            catch (FormatException)
-            {
-                end = DateTime.MinValue;
-                return false;
             }
         }
 
@@ -97,23 +82,34 @@ namespace RepositoryLib
             foreach (string file in Directory.GetFiles(folder))
             {
                 string computer, category;
-                uint first, last;
-                DateTime start, end;
-                try
-                {
-                    ParseEventFileName(Path.GetFileName(file), out computer, out category, out first, out start, out last, out end);
-                }
-                catch (FormatException)
-                {
-                    continue;
-                }
-                if (end > newest && string.Equals(computer, server, StringComparison.OrdinalIgnoreCase)
+                uint last;
+                DateTime end;
+                if (TryParseEventFileName(file, out computer, out category, out last, out end) && end > newest
+                    && string.Equals(computer, server, StringComparison.OrdinalIgnoreCase)
                     && string.Equals(category, log, StringComparison.OrdinalIgnoreCase))
                 {
                     newest = end;
                     lastIndex = last;
                     lastTime = TimeToDWORD(end);
                 }
+            }
+        }
+
+        static bool TryParseEventFileName(string file, out string computer, out string category, out uint last, out DateTime end)
+        {
+            uint first;
+            DateTime start;
+            try
+            {
+                ParseEventFileName(Path.GetFileName(file), out computer, out category, out first, out start, out last, out end);
+                return true;
+            }
+            catch (FormatException)
+            {
+                computer = category = null;
+                last = 0;
+                end = DateTime.MinValue;
+                return false;
             }
         }
 
