@@ -156,16 +156,17 @@ static class ComputerLookup
             DirectoryContext dctx = new DirectoryContext(DirectoryContextType.Domain, domain);
             foreach (DomainController dc in Domain.GetDomain(dctx).DomainControllers)
             {
-                // Names are upper-cased here and for search results, so the Contains and
-                // dictionary lookups below match regardless of case.
-                dcs.Add(dc.Name.ToUpper());
+                // Controller names are fully qualified; their first label, upper-cased like the
+                // search results' short names, lets the Contains and dictionary lookups below match.
+                string dcName = dc.Name.Split('.')[0].ToUpper();
+                dcs.Add(dcName);
                 lock (dcsScanFlag)
                 {
-                    if (!dcsScanFlag.ContainsKey(dc.Name.ToUpper()))
-                        dcsScanFlag.Add(dc.Name.ToUpper(), false);
+                    if (!dcsScanFlag.ContainsKey(dcName))
+                        dcsScanFlag.Add(dcName, false);
                 }
                 if (Program.TraceLevel > 3)
-                    Trace.TraceInformation("  DC fetched: {0} ...", dc.Name.ToUpper());
+                    Trace.TraceInformation("  DC fetched: {0} ...", dcName);
             }
 
             DirectoryEntry de = new DirectoryEntry() { Path = @"LDAP://" + domain + string.Empty };

@@ -56,16 +56,13 @@ static class FilterConfigurator
 
     public static Filters LoadDefaultFilters()
     {
-        // The resource named as a default file path is passed as serialized filter XML, not read
-        // as a file.
-        return BuildFilters(ResourceStrings.GetDefaultFilePath());
+        return LoadFiltersFromFile(ResourceStrings.GetDefaultFilePath());
     }
     public static void SaveFiltersToDefaultFile(string str)
     {
         string path = ResourceStrings.GetDefaultFilePath();
         string content = str;
-        // Arguments go in the order (path, content), the reverse of the call in BuildFilters.
-        XmlUtility.WriteToFile(path, content);
+        XmlUtility.WriteToFile(content, path);
     }
 
     static void Initilize(ref EventCollectorLib.Filter aDestination, LogonReporter.Filter aDataSource)

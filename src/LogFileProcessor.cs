@@ -69,7 +69,7 @@ static class LogFileProcessor
 
 					// Each file is read as gzip text, one record per line; blank lines are counted
 					// but not passed on.
-					using ( FileStream fs = new FileStream( path, FileMode.Open ) )
+					using ( FileStream fs = new FileStream( path, FileMode.Open, FileAccess.Read ) )
 					{
 						using ( GZipInputStream zip = new GZipInputStream( fs ) )
 						{
@@ -132,7 +132,7 @@ static class LogFileProcessor
 						continue;
 					}
 
-					using ( FileStream fs = new FileStream( path, FileMode.Open ) )
+					using ( FileStream fs = new FileStream( path, FileMode.Open, FileAccess.Read ) )
 					{
 						using ( GZipInputStream zip = new GZipInputStream( fs ) )
 						{
@@ -196,8 +196,7 @@ static class LogFileProcessor
 		{
 			string[] parts = item.Split( new char[] { '~' } );
 
-			// Items without exactly one '~' are dropped from the output, though their '#'
-			// separator is kept.
+			// Items without exactly one '~', such as the padded ISnn strings, are kept as they are.
 			if ( parts.Length == 2 )
 			{
 				stringBuilder.Append( parts[0] );
@@ -223,12 +222,16 @@ static class LogFileProcessor
 					stringBuilder.Append( ResoleIP[parts[1]].ToString() );
 				}
 			}
+			else
+			{
+				stringBuilder.Append( item );
+			}
 
-			// A '#' follows every item, so the result always ends with '#' even if the input did
-			// not.
+			// A '#' follows every item; the one after the last item is dropped below, so the
+			// separators are those of the input.
 			stringBuilder.Append( '#' );
 		}
 
-		aStr = stringBuilder.ToString();
+		aStr = stringBuilder.ToString( 0, stringBuilder.Length - 1 );
 	}
 }

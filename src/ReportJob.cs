@@ -580,8 +580,7 @@ using LogonReporter.EventFilesProcessing;
         
         private void PrepareCleanAdevtEnvironment(List<EventRewriter> rewriters) {
             const string regPath = "Software\\EllaVan\\LogonReporter";
-            var key =  DB_Utils.GetWorkedRegistryKey(Program.ProductCode,regPath,false);
-            
+            using (var key =  DB_Utils.GetWorkedRegistryKey(Program.ProductCode,regPath,false))
             if (key != null) {
 	             // Writes useLocalTime = 0 when the value is missing, so it exists for later runs.
 	             if (key.GetValue("useLocalTime") == null)

@@ -140,26 +140,27 @@ internal sealed class ReportMailer
 	/// <param name="email">The recipient's email address.</param>
 	private void SendSMTP( MailMessage m, string email)
 	{
-		SmtpClient client = new SmtpClient();
+		using (SmtpClient client = new SmtpClient())
+		{
+			client.Host = this._info.SmtpServer;
+			client.Port = this._info.SmtpPort;
+			// Timeout is in milliseconds, so 100000 gives each send 100 seconds.
+			client.Timeout = 100000;
+			client.Credentials = new System.Net.NetworkCredential();
 
-		client.Host = this._info.SmtpServer;
-		client.Port = this._info.SmtpPort;
-		// Timeout is in milliseconds, so 100000 gives each send 100 seconds.
-		client.Timeout = 100000;
-		client.Credentials = new System.Net.NetworkCredential();
+			m.SubjectEncoding = System.Text.Encoding.UTF8;
+			m.BodyEncoding = System.Text.Encoding.UTF8;
 
-		m.SubjectEncoding = System.Text.Encoding.UTF8;
-		m.BodyEncoding = System.Text.Encoding.UTF8;
+			// To is cleared before adding, so the message holds exactly one recipient.
+			m.To.Clear();
+			m.To.Add(email);
 
-		// To is cleared before adding, so the message holds exactly one recipient.
-		m.To.Clear();
-		m.To.Add(email);
+			// A sender without "@" is treated as a bare user name and given the task domain, e.g.
+			// "reports" becomes "reports@" plus the domain.
+			m.From = _info.SmtpFrom.Contains("@") ? new MailAddress(_info.SmtpFrom) : new MailAddress(_info.SmtpFrom + "@" + _info.Domain);
 
-		// A sender without "@" is treated as a bare user name and given the task domain, e.g.
-		// "reports" becomes "reports@" plus the domain.
-		m.From = _info.SmtpFrom.Contains("@") ? new MailAddress(_info.SmtpFrom) : new MailAddress(_info.SmtpFrom + "@" + _info.Domain);
-
-		client.Send(m);
+			client.Send(m);
+		}
 	}
 
 	private TaskInfo _info;

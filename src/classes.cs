@@ -476,27 +476,31 @@ sealed class LogFileReportTask : ILongTask
                         long processedDataLen = 0;
 
                         StreamReader sr = new StreamReader(processedFileName);
-                        while (!sr.EndOfStream && !cancelled)
+                        try
                         {
-                            string eventData = sr.ReadLine();
-                            DateTime eventDt = Repository.DWORDToTime(LogonReporter.EventProcessing.NLREventRecord.Parse(eventData).TimeGenereted);
-                            if (eventDt >= startDt && eventDt <= endDt)
+                            while (!sr.EndOfStream && !cancelled)
                             {
-                                evtFile.AddLogRecord(eventData);
-                                skipped = false;
+                                string eventData = sr.ReadLine();
+                                DateTime eventDt = Repository.DWORDToTime(LogonReporter.EventProcessing.NLREventRecord.Parse(eventData).TimeGenereted);
+                                if (eventDt >= startDt && eventDt <= endDt)
+                                {
+                                    evtFile.AddLogRecord(eventData);
+                                    skipped = false;
+                                }
+
+                                // Each line counts its bytes in the file's encoding plus one for its
+                                // line end, so the value stays within 100.
+                                processedDataLen += sr.CurrentEncoding.GetByteCount(eventData) + 1;
+                                int percent = (int)(100 * processedDataLen / fileLen);
+
+                                progressBarControl.ShowProgress(percent);
                             }
-
-                            // This assumes two bytes per character against the file's byte length.
-                            // For example, a 100-character line in a 1000-byte file adds 20%, so
-                            // the value can go past 100.
-                            processedDataLen += eventData.Length * 2;
-                            int percent = (int)(100 * processedDataLen / fileLen);
-
-                            progressBarControl.ShowProgress(percent);
                         }
-
-                        sr.Close();
-                        logonDataFile.StopUsing();
+                        finally
+                        {
+                            sr.Close();
+                            logonDataFile.StopUsing();
+                        }
                     }
 
                     // A cancel stops at the end of the current archive's loop and keeps what has

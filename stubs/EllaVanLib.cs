@@ -84,7 +84,8 @@ namespace EllaVanLib
         }
 
         /// <summary>
-        /// Reverse lookup of an IP address; false for any other text or when no name is found.
+        /// Reverse lookup of an IP address; false for any other text or when no name is found (Mono
+        /// then gives back the address itself, in its dotted form).
         /// </summary>
         public static bool ResolveIP(string address, out string hostName)
         {
@@ -95,7 +96,7 @@ namespace EllaVanLib
             try
             {
                 string name = Dns.GetHostEntry(ip).HostName;
-                if (string.IsNullOrEmpty(name) || name == address)
+                if (string.IsNullOrEmpty(name) || name == ip.ToString())
                     return false;
                 hostName = name;
                 return true;

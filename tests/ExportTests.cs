@@ -87,6 +87,15 @@ namespace LogonReporter.Tests
             Assert.Equal(logoffStrings, records[1].Strings);
             Assert.NotEqual(0u, records[0].SidLength);
             Assert.Equal(0u, records[1].SidLength);
+
+            // Close, then Dispose as a using block does: the file stays as Close wrote it.
+            string closed = Path.Combine(repository, "closed.evt");
+            using (EvtFile file = new EvtFile(closed, day, day.AddDays(1)))
+            {
+                file.AddLogRecord(TestData.Line(day, 4624, 8, "DC1", "logon"));
+                file.Close();
+            }
+            Assert.Single(ReadEvt(closed));
         }
     }
 }

@@ -66,10 +66,28 @@ namespace LogonReporter.Tests
                 TestData.Field<DateTimePicker>(importer, "dtpTo").Value = day.AddDays(5);
                 import.PerformClick();
                 Assert.Equal(new[] { Program.Title, ResourceStrings.GetMessage30() }, driver.MessageBoxes);
+
+                // A file that spans the whole range.
+                TestData.WriteGzip(Path.Combine(year, FileName(7, midnight.AddDays(2), 7, midnight.AddDays(4))),
+                    TestData.Line(midnight.AddDays(3.5), 4624, 8, "DC1", "spanned"));
+                TestData.Field<DateTimePicker>(importer, "dtpFrom").Value = day.AddDays(3);
+                TestData.Field<DateTimePicker>(importer, "dtpTo").Value = day.AddDays(3);
+                import.PerformClick();
+
+                // While the database cannot be read, Configure... shows the error and leaves Import
+                // off, and a new dialog tells its caller not to show it.
+                using (File.Open(Path.Combine(database, "product"), FileMode.Open, FileAccess.Read, FileShare.None))
+                {
+                    TestData.Field<Button>(importer, "btnConfigure").PerformClick();
+                    Assert.False(import.Enabled);
+                    using (DBImporter closed = new DBImporter(profile))
+                        Assert.False(closed.EventsFound);
+                }
+                Assert.Equal(new[] { Program.Title, ResourceStrings.GetMessage30(), Program.Title, Program.Title, Program.Title }, driver.MessageBoxes);
             }
 
             string[] stored = File.ReadAllLines(Path.Combine(database, "events.txt"));
-            Assert.Equal(new[] { "first", "second", "third" }, stored.Select(line => EventProcessing.NLREventRecord.Parse(line.Split('\t')[2]).Description).OrderBy(name => name));
+            Assert.Equal(new[] { "first", "second", "spanned", "third" }, stored.Select(line => EventProcessing.NLREventRecord.Parse(line.Split('\t')[2]).Description).OrderBy(name => name));
             Assert.All(stored, line => Assert.StartsWith("import\tcorp.test\t", line));
         }
     }

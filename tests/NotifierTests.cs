@@ -160,6 +160,13 @@ namespace LogonReporter.Tests
             Assert.Equal("[N/A]", records[1].Strings[3]);
             Assert.Single(records[2].Strings);
 
+            // A file that another process holds open is read all the same, and name resolution keeps
+            // the strings that stand after the fields.
+            TestData.WriteGzip(file, TestData.Line(t, 4740, 8, "DC1", "lockout") + " IS01=\"carol\"");
+            using (File.Open(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+                LogFileProcessor.ProcessFilesWithNameResolution(new List<string> { file }, new List<EventRewriter> { new AdevtReducer(omiter) }, true);
+            Assert.Equal(new[] { "carol" }, NLREventRecord.Parse(TestData.ReadGzip(file).Last()).Strings);
+
             File.WriteAllText(Path.Combine(folder, "categories.txt"), "12544");
             omiter.AddOmiter(new EventOmiter(Path.Combine(folder, "categories.txt")));
             LogFileProcessor.ProcessFilesWithNameResolution(new List<string> { file }, new List<EventRewriter> { new AdevtReducer(omiter) }, false);

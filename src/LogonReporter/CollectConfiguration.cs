@@ -35,6 +35,8 @@ namespace LogonReporter
             sb.AppendLine(Logon.ToString());
             sb.Append(StringDecoder.LookupString(732142388));
             sb.AppendLine(Logoff.ToString());
+            sb.Append("LogoffUserInitiated = ");
+            sb.AppendLine(LogoffUserInitiated.ToString());
             sb.Append(StringDecoder.LookupString(732142373));
             sb.AppendLine(LockedOut.ToString());
             sb.Append(StringDecoder.LookupString(732142359));

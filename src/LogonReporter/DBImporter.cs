@@ -30,8 +30,8 @@ namespace LogonReporter
 
         TaskInfo ti;
         /// <summary>
-        /// Set only when the repository has at least one subfolder, so callers can read EventsFound
-        /// to decide whether to show the dialog.
+        /// Set only when the repository has at least one subfolder and the database can be reached,
+        /// so callers can read EventsFound to decide whether to show the dialog.
         /// </summary>
         bool eventsFound = false;
 
@@ -97,7 +97,8 @@ namespace LogonReporter
                 return;
             }
 
-            // If the database cannot be reached, the error is shown and the dialog closes.
+            // If the database cannot be reached, the error is shown and the dialog closes, with
+            // EventsFound false so that the caller does not show it.
             try
             {
                 CheckProductVersion();
@@ -108,6 +109,7 @@ namespace LogonReporter
                     Environment.UserDomainName, ex.Message);
                 MessageBox.Show(message, Program.Title, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Trace.TraceError("Unable to establish a connection to DB, exception cached: {0}", ex);
+                eventsFound = false;
                 Close();
             }
         }
@@ -203,7 +205,17 @@ namespace LogonReporter
             {
                 DB_Utils.SetScriptName( "selectdevtinfo" );
                 DB_Utils.ConfigureDB("selectdevtinfo", Program.ProductCode + "_SVRprprt", false, ((int)Program.ProductId), nMode , this, true);
-                CheckProductVersion();
+                try
+                {
+                    CheckProductVersion();
+                }
+                catch (Exception ex)
+                {
+                    // An unreachable database leaves Import off until Configure reaches one.
+                    btnSave.Enabled = false;
+                    MessageBox.Show(string.Format(ResourceStrings.GetMessage15(), Environment.UserDomainName, ex.Message), Program.Title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    Trace.TraceError("Unable to establish a connection to DB, exception cached: {0}", ex);
+                }
             } );
             // 
             // pictureBox1
@@ -373,7 +385,7 @@ namespace LogonReporter
             df = dtpFrom.Value.Subtract(dtpFrom.Value.TimeOfDay);
             df = df.ToUniversalTime();
 
-            dt = dtpTo.Value.Subtract(dtpFrom.Value.TimeOfDay);
+            dt = dtpTo.Value.Subtract(dtpTo.Value.TimeOfDay);
             // Extends the end by 23:59:59 so the whole last day is included.
             dt = dt.Add(new TimeSpan(0, 23, 59, 59));
             dt = dt.ToUniversalTime();
@@ -435,8 +447,8 @@ namespace LogonReporter
         {
             FolderScanner base_obj = new FolderScanner(ti.FullRepositoryPath);
             List<string> lstall = base_obj.ListFilesInSubfolder(cbYear.SelectedItem.ToString());
-            // A file is kept when its start or end time falls within df..dt. Files that cannot be
-            // read are traced and left out.
+            // A file is kept when its start or end time falls within df..dt, or it spans the whole
+            // range. Files that cannot be read are traced and left out.
             List<string> lst = lstall.FindAll(delegate(string p)
             {
                 EventFileInfo lobj;
@@ -447,7 +459,8 @@ namespace LogonReporter
                 
                     fDateIsBetween =
                         Repository.IsDateBetween(lobj.StartTime, df, dt) ||
-                        Repository.IsDateBetween(lobj.EndTime, df, dt);
+                        Repository.IsDateBetween(lobj.EndTime, df, dt) ||
+                        (lobj.StartTime <= df && lobj.EndTime >= dt);
                     
                     string msg = fDateIsBetween ? "Selected" : "Excluded as date not in range";
                     Trace.TraceInformation("{0}: {1}", msg, p);

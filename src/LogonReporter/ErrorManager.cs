@@ -61,8 +61,8 @@ namespace LogonReporter
         public override int GetHashCode()
         {
             // Server is left out of the hash, which is allowed because equal errors still produce
-            // equal hashes.
-            return Code.GetHashCode() ^ Message.GetHashCode();
+            // equal hashes; the message is hashed ignoring case, as Equals compares it.
+            return Code.GetHashCode() ^ StringComparer.OrdinalIgnoreCase.GetHashCode(Message);
         }
     }
 

@@ -217,24 +217,22 @@ namespace LogonReporter
 
                 AuditPolicy policy = new AuditPolicy(targetServer, Policy.AccessMask.POLICY_VIEW_AUDIT_INFORMATION);
 
-                if (!policy.CheckSubauditState(AuditPolicy.SubauditEventType.SAM, Policy.AuditEventOption.SuccessAuditEvents)) info.Append("user management audit: enabled;");
-                if (!policy.CheckSubauditState(AuditPolicy.SubauditEventType.SAM, Policy.AuditEventOption.FailureAuditEvents)) info.Append("password management audit: enabled;");
+                if (!policy.CheckSubauditState(AuditPolicy.SubauditEventType.SAM, Policy.AuditEventOption.SuccessAuditEvents)) info.Append("user management audit: disabled;");
+                if (!policy.CheckSubauditState(AuditPolicy.SubauditEventType.SAM, Policy.AuditEventOption.FailureAuditEvents)) info.Append("password management audit: disabled;");
 
-                if (!policy.CheckSubauditState(AuditPolicy.SubauditEventType.DirectoryService, Policy.AuditEventOption.SuccessAuditEvents)) info.Append("directory service accesses: enabled;");
-                if (!policy.CheckSubauditState(AuditPolicy.SubauditEventType.DirectoryService, Policy.AuditEventOption.FailureAuditEvents)) info.Append("object management audit: enabled;");
+                if (!policy.CheckSubauditState(AuditPolicy.SubauditEventType.DirectoryService, Policy.AuditEventOption.SuccessAuditEvents)) info.Append("directory service accesses: disabled;");
+                if (!policy.CheckSubauditState(AuditPolicy.SubauditEventType.DirectoryService, Policy.AuditEventOption.FailureAuditEvents)) info.Append("object management audit: disabled;");
 
-                if (!policy.CheckSubauditState(AuditPolicy.SubauditEventType.LogonEvents, Policy.AuditEventOption.SuccessAuditEvents)) info.Append("account lockout audit: enabled;");
-                if (!policy.CheckSubauditState(AuditPolicy.SubauditEventType.LogonEvents, Policy.AuditEventOption.FailureAuditEvents)) info.Append("logoff audit: enabled;");
+                if (!policy.CheckSubauditState(AuditPolicy.SubauditEventType.LogonEvents, Policy.AuditEventOption.SuccessAuditEvents)) info.Append("account lockout audit: disabled;");
+                if (!policy.CheckSubauditState(AuditPolicy.SubauditEventType.LogonEvents, Policy.AuditEventOption.FailureAuditEvents)) info.Append("logoff audit: disabled;");
 
-                if (!policy.CheckSubauditState(AuditPolicy.SubauditEventType.AccountLogon, Policy.AuditEventOption.SuccessAuditEvents)) info.Append("credential validation audit: enabled;");
-                if (!policy.CheckSubauditState(AuditPolicy.SubauditEventType.AccountLogon, Policy.AuditEventOption.FailureAuditEvents)) info.Append("Kerberos service request audit: enabled;");
+                if (!policy.CheckSubauditState(AuditPolicy.SubauditEventType.AccountLogon, Policy.AuditEventOption.SuccessAuditEvents)) info.Append("credential validation audit: disabled;");
+                if (!policy.CheckSubauditState(AuditPolicy.SubauditEventType.AccountLogon, Policy.AuditEventOption.FailureAuditEvents)) info.Append("Kerberos service request audit: disabled;");
 
                 if (info.ToString() != "Current Granular Account Management Audit state: ")
                 {
-                    // Removes 3 characters starting 4 from the end. For a string ending in
-                    // "enabled;" this leaves "ena;", which removes neither the ending nor the
-                    // separator.
-                    info.Remove(info.Length - 4, 3);
+                    // Removes the separator after the last entry.
+                    info.Remove(info.Length - 1, 1);
                     info.Append(". Please, refer to the First-time Configuration Guide, Appendix C (Granular Monitoring of Account Management Events) to find out how to enable these audit events.");
                 }
                 else

@@ -109,6 +109,8 @@ namespace LogonReporter
 
             bw.Close();
             fs.Close();
+            // A later Close, as from Dispose, finds nothing left to write.
+            fileCreated = false;
         }
 
         /// <summary>

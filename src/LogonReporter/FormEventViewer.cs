@@ -158,7 +158,11 @@ namespace LogonReporter
                     m_Link_Open_EV.Enabled = false;
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, ResourceStrings.GetMessage22(), MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                Trace.TraceError(ex.ToString());
+            }
 
         }                      
 
@@ -374,6 +378,7 @@ namespace LogonReporter
                         Trace.TraceError(ex.StackTrace);
                     }
                 }
+                dialog.Dispose();
             });
             // 
             // m_PictureBox

@@ -187,8 +187,8 @@ namespace LogonReporter
 
 		/// <summary>
 		/// A value that holds '|' is rewritten as a DWord with the bars removed. The vendor key is
-		/// used if it has the value, otherwise the product key. Any failure while rewriting is
-		/// ignored.
+		/// used if it has the value, otherwise the product key. A failure while rewriting is traced
+		/// and leaves the value as it was.
 		/// </summary>
 		private static void MergeLocalSettingToVendorSettings(string localValueName, string productCode)
 		{
@@ -212,12 +212,17 @@ namespace LogonReporter
 
 			try
 			{
-				RegistryKey key = Registry.LocalMachine.OpenSubKey(subkeyname, true);
-				key.DeleteValue(localValueName);
-				key.SetValue(localValueName, value.Replace("|", string.Empty).Trim(), RegistryValueKind.DWord);
+				using (RegistryKey key = Registry.LocalMachine.OpenSubKey(subkeyname, true))
+				{
+					int dword = Convert.ToInt32(value.Replace("|", string.Empty).Trim());
+					key.DeleteValue(localValueName);
+					key.SetValue(localValueName, dword, RegistryValueKind.DWord);
+				}
 			}
-			catch
-			{ }
+			catch (Exception ex)
+			{
+				Trace.TraceError("Failed to rewrite the setting {0}: {1}", localValueName, ex);
+			}
 		}
 		/// <summary>
 		/// This returns an empty string when the key or the value is missing, never null. It reads
@@ -227,8 +232,7 @@ namespace LogonReporter
 		{
 			{
 				string value = string.Empty;
-				RegistryKey key = Registry.LocalMachine.OpenSubKey(full_path);
-
+				using (RegistryKey key = Registry.LocalMachine.OpenSubKey(full_path))
 				if (key != null)
 				{
 					object rawValue = key.GetValue(ValueName);

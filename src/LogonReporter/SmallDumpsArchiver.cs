@@ -135,16 +135,22 @@ namespace LogonReporter
 				{
 					#region UnpackFile(item);
 					CompressedFile file = new CompressedFile(item.FilePath);
-					using (StreamReader reader = new StreamReader(file.BeginUsingWithSharpZipLib()))
+					try
 					{
-						while (!reader.EndOfStream)
+						using (StreamReader reader = new StreamReader(file.BeginUsingWithSharpZipLib()))
 						{
-							string line = reader.ReadLine();
-							writer.WriteLine(line);
-							totalEvents++;
+							while (!reader.EndOfStream)
+							{
+								string line = reader.ReadLine();
+								writer.WriteLine(line);
+								totalEvents++;
+							}
 						}
 					}
-					file.StopUsing();
+					finally
+					{
+						file.StopUsing();
+					}
 					#endregion
 				}
 			}
@@ -169,7 +175,8 @@ namespace LogonReporter
 			Trace.TraceInformation(String.Format(trace_str, from.Computer, from.Category, totalEvents, files.Count));
 			#endregion
 
-			return packedFilename;
+			// A pack that wrote no archive gives no file; the source files are still in place.
+			return File.Exists(packedFilename) ? packedFilename : String.Empty;
 		}
 	}
 }
