@@ -17,29 +17,29 @@ namespace LogonReporter
         private CheckBox interactiveSuccesfulCheckBox;
         private CheckBox interactiveFailureCheckBox;
         private Label label5;
-        private CheckBox networkSuccesfulCheckBox;
         private CheckBox networkFailureCheckBox;
+        private CheckBox networkSuccesfulCheckBox;
         private Label label6;
-        private CheckBox batchSuccesfulCheckBox;
         private CheckBox batchFailureCheckBox;
+        private CheckBox batchSuccesfulCheckBox;
         private Label label7;
-        private CheckBox serviceSuccessfulCheckBox;
         private CheckBox serviceFailureCheckBox;
+        private CheckBox serviceSuccessfulCheckBox;
         private Label label8;
-        private CheckBox unlockSuccesfulCheckBox;
         private CheckBox unlockFailureCheckBox;
+        private CheckBox unlockSuccesfulCheckBox;
         private Label label9;
-        private CheckBox networkCleartextSuccesfulCheckBox;
         private CheckBox networkCleartextFailureCheckBox;
+        private CheckBox networkCleartextSuccesfulCheckBox;
         private Label label10;
-        private CheckBox newCredentialsSuccesfulCheckBox;
         private CheckBox newCredentialsFailureCheckBox;
+        private CheckBox newCredentialsSuccesfulCheckBox;
         private Label label11;
-        private CheckBox remoteInteractiveSuccesfulCheckBox;
         private CheckBox remoteInteractiveFailureCheckBox;
+        private CheckBox remoteInteractiveSuccesfulCheckBox;
         private Label label12;
-        private CheckBox cachedInteractiveSuccesfulCheckBox;
         private CheckBox cachedInteractiveFailureCheckBox;
+        private CheckBox cachedInteractiveSuccesfulCheckBox;
         private Label label13;
         private Button okButton;
         private Button cancelButton;
@@ -119,29 +119,29 @@ namespace LogonReporter
             this.interactiveSuccesfulCheckBox = new System.Windows.Forms.CheckBox();
             this.interactiveFailureCheckBox = new System.Windows.Forms.CheckBox();
             this.label5 = new System.Windows.Forms.Label();
-            this.networkSuccesfulCheckBox = new System.Windows.Forms.CheckBox();
             this.networkFailureCheckBox = new System.Windows.Forms.CheckBox();
+            this.networkSuccesfulCheckBox = new System.Windows.Forms.CheckBox();
             this.label6 = new System.Windows.Forms.Label();
-            this.batchSuccesfulCheckBox = new System.Windows.Forms.CheckBox();
             this.batchFailureCheckBox = new System.Windows.Forms.CheckBox();
+            this.batchSuccesfulCheckBox = new System.Windows.Forms.CheckBox();
             this.label7 = new System.Windows.Forms.Label();
-            this.serviceSuccessfulCheckBox = new System.Windows.Forms.CheckBox();
             this.serviceFailureCheckBox = new System.Windows.Forms.CheckBox();
+            this.serviceSuccessfulCheckBox = new System.Windows.Forms.CheckBox();
             this.label8 = new System.Windows.Forms.Label();
-            this.unlockSuccesfulCheckBox = new System.Windows.Forms.CheckBox();
             this.unlockFailureCheckBox = new System.Windows.Forms.CheckBox();
+            this.unlockSuccesfulCheckBox = new System.Windows.Forms.CheckBox();
             this.label9 = new System.Windows.Forms.Label();
-            this.networkCleartextSuccesfulCheckBox = new System.Windows.Forms.CheckBox();
             this.networkCleartextFailureCheckBox = new System.Windows.Forms.CheckBox();
+            this.networkCleartextSuccesfulCheckBox = new System.Windows.Forms.CheckBox();
             this.label10 = new System.Windows.Forms.Label();
-            this.newCredentialsSuccesfulCheckBox = new System.Windows.Forms.CheckBox();
             this.newCredentialsFailureCheckBox = new System.Windows.Forms.CheckBox();
+            this.newCredentialsSuccesfulCheckBox = new System.Windows.Forms.CheckBox();
             this.label11 = new System.Windows.Forms.Label();
-            this.remoteInteractiveSuccesfulCheckBox = new System.Windows.Forms.CheckBox();
             this.remoteInteractiveFailureCheckBox = new System.Windows.Forms.CheckBox();
+            this.remoteInteractiveSuccesfulCheckBox = new System.Windows.Forms.CheckBox();
             this.label12 = new System.Windows.Forms.Label();
-            this.cachedInteractiveSuccesfulCheckBox = new System.Windows.Forms.CheckBox();
             this.cachedInteractiveFailureCheckBox = new System.Windows.Forms.CheckBox();
+            this.cachedInteractiveSuccesfulCheckBox = new System.Windows.Forms.CheckBox();
             this.label13 = new System.Windows.Forms.Label();
             this.okButton = new System.Windows.Forms.Button();
             this.cancelButton = new System.Windows.Forms.Button();
@@ -242,23 +242,23 @@ namespace LogonReporter
             this.label5.TabIndex = 3;
             this.label5.Text = "Failure";
             // 
-            // networkSuccesfulCheckBox
-            // 
-            this.networkSuccesfulCheckBox.AutoSize = true;
-            this.networkSuccesfulCheckBox.Location = new System.Drawing.Point(204, 105);
-            this.networkSuccesfulCheckBox.Name = "networkSuccesfulCheckBox";
-            this.networkSuccesfulCheckBox.Size = new System.Drawing.Size(15, 14);
-            this.networkSuccesfulCheckBox.TabIndex = 9;
-            this.networkSuccesfulCheckBox.UseVisualStyleBackColor = true;
-            // 
             // networkFailureCheckBox
             // 
             this.networkFailureCheckBox.AutoSize = true;
-            this.networkFailureCheckBox.Location = new System.Drawing.Point(139, 105);
+            this.networkFailureCheckBox.Location = new System.Drawing.Point(204, 105);
             this.networkFailureCheckBox.Name = "networkFailureCheckBox";
             this.networkFailureCheckBox.Size = new System.Drawing.Size(15, 14);
-            this.networkFailureCheckBox.TabIndex = 8;
+            this.networkFailureCheckBox.TabIndex = 9;
             this.networkFailureCheckBox.UseVisualStyleBackColor = true;
+            // 
+            // networkSuccesfulCheckBox
+            // 
+            this.networkSuccesfulCheckBox.AutoSize = true;
+            this.networkSuccesfulCheckBox.Location = new System.Drawing.Point(139, 105);
+            this.networkSuccesfulCheckBox.Name = "networkSuccesfulCheckBox";
+            this.networkSuccesfulCheckBox.Size = new System.Drawing.Size(15, 14);
+            this.networkSuccesfulCheckBox.TabIndex = 8;
+            this.networkSuccesfulCheckBox.UseVisualStyleBackColor = true;
             // 
             // label6
             // 
@@ -269,23 +269,23 @@ namespace LogonReporter
             this.label6.TabIndex = 7;
             this.label6.Text = "Network";
             // 
-            // batchSuccesfulCheckBox
-            // 
-            this.batchSuccesfulCheckBox.AutoSize = true;
-            this.batchSuccesfulCheckBox.Location = new System.Drawing.Point(204, 125);
-            this.batchSuccesfulCheckBox.Name = "batchSuccesfulCheckBox";
-            this.batchSuccesfulCheckBox.Size = new System.Drawing.Size(15, 14);
-            this.batchSuccesfulCheckBox.TabIndex = 12;
-            this.batchSuccesfulCheckBox.UseVisualStyleBackColor = true;
-            // 
             // batchFailureCheckBox
             // 
             this.batchFailureCheckBox.AutoSize = true;
-            this.batchFailureCheckBox.Location = new System.Drawing.Point(139, 125);
+            this.batchFailureCheckBox.Location = new System.Drawing.Point(204, 125);
             this.batchFailureCheckBox.Name = "batchFailureCheckBox";
             this.batchFailureCheckBox.Size = new System.Drawing.Size(15, 14);
-            this.batchFailureCheckBox.TabIndex = 11;
+            this.batchFailureCheckBox.TabIndex = 12;
             this.batchFailureCheckBox.UseVisualStyleBackColor = true;
+            // 
+            // batchSuccesfulCheckBox
+            // 
+            this.batchSuccesfulCheckBox.AutoSize = true;
+            this.batchSuccesfulCheckBox.Location = new System.Drawing.Point(139, 125);
+            this.batchSuccesfulCheckBox.Name = "batchSuccesfulCheckBox";
+            this.batchSuccesfulCheckBox.Size = new System.Drawing.Size(15, 14);
+            this.batchSuccesfulCheckBox.TabIndex = 11;
+            this.batchSuccesfulCheckBox.UseVisualStyleBackColor = true;
             // 
             // label7
             // 
@@ -296,23 +296,23 @@ namespace LogonReporter
             this.label7.TabIndex = 10;
             this.label7.Text = "Batch";
             // 
-            // serviceSuccessfulCheckBox
-            // 
-            this.serviceSuccessfulCheckBox.AutoSize = true;
-            this.serviceSuccessfulCheckBox.Location = new System.Drawing.Point(204, 145);
-            this.serviceSuccessfulCheckBox.Name = "serviceSuccessfulCheckBox";
-            this.serviceSuccessfulCheckBox.Size = new System.Drawing.Size(15, 14);
-            this.serviceSuccessfulCheckBox.TabIndex = 15;
-            this.serviceSuccessfulCheckBox.UseVisualStyleBackColor = true;
-            // 
             // serviceFailureCheckBox
             // 
             this.serviceFailureCheckBox.AutoSize = true;
-            this.serviceFailureCheckBox.Location = new System.Drawing.Point(139, 145);
+            this.serviceFailureCheckBox.Location = new System.Drawing.Point(204, 145);
             this.serviceFailureCheckBox.Name = "serviceFailureCheckBox";
             this.serviceFailureCheckBox.Size = new System.Drawing.Size(15, 14);
-            this.serviceFailureCheckBox.TabIndex = 14;
+            this.serviceFailureCheckBox.TabIndex = 15;
             this.serviceFailureCheckBox.UseVisualStyleBackColor = true;
+            // 
+            // serviceSuccessfulCheckBox
+            // 
+            this.serviceSuccessfulCheckBox.AutoSize = true;
+            this.serviceSuccessfulCheckBox.Location = new System.Drawing.Point(139, 145);
+            this.serviceSuccessfulCheckBox.Name = "serviceSuccessfulCheckBox";
+            this.serviceSuccessfulCheckBox.Size = new System.Drawing.Size(15, 14);
+            this.serviceSuccessfulCheckBox.TabIndex = 14;
+            this.serviceSuccessfulCheckBox.UseVisualStyleBackColor = true;
             // 
             // label8
             // 
@@ -323,23 +323,23 @@ namespace LogonReporter
             this.label8.TabIndex = 13;
             this.label8.Text = "Service";
             // 
-            // unlockSuccesfulCheckBox
-            // 
-            this.unlockSuccesfulCheckBox.AutoSize = true;
-            this.unlockSuccesfulCheckBox.Location = new System.Drawing.Point(204, 165);
-            this.unlockSuccesfulCheckBox.Name = "unlockSuccesfulCheckBox";
-            this.unlockSuccesfulCheckBox.Size = new System.Drawing.Size(15, 14);
-            this.unlockSuccesfulCheckBox.TabIndex = 18;
-            this.unlockSuccesfulCheckBox.UseVisualStyleBackColor = true;
-            // 
             // unlockFailureCheckBox
             // 
             this.unlockFailureCheckBox.AutoSize = true;
-            this.unlockFailureCheckBox.Location = new System.Drawing.Point(139, 165);
+            this.unlockFailureCheckBox.Location = new System.Drawing.Point(204, 165);
             this.unlockFailureCheckBox.Name = "unlockFailureCheckBox";
             this.unlockFailureCheckBox.Size = new System.Drawing.Size(15, 14);
-            this.unlockFailureCheckBox.TabIndex = 17;
+            this.unlockFailureCheckBox.TabIndex = 18;
             this.unlockFailureCheckBox.UseVisualStyleBackColor = true;
+            // 
+            // unlockSuccesfulCheckBox
+            // 
+            this.unlockSuccesfulCheckBox.AutoSize = true;
+            this.unlockSuccesfulCheckBox.Location = new System.Drawing.Point(139, 165);
+            this.unlockSuccesfulCheckBox.Name = "unlockSuccesfulCheckBox";
+            this.unlockSuccesfulCheckBox.Size = new System.Drawing.Size(15, 14);
+            this.unlockSuccesfulCheckBox.TabIndex = 17;
+            this.unlockSuccesfulCheckBox.UseVisualStyleBackColor = true;
             // 
             // label9
             // 
@@ -350,23 +350,23 @@ namespace LogonReporter
             this.label9.TabIndex = 16;
             this.label9.Text = "Unlock";
             // 
-            // networkCleartextSuccesfulCheckBox
-            // 
-            this.networkCleartextSuccesfulCheckBox.AutoSize = true;
-            this.networkCleartextSuccesfulCheckBox.Location = new System.Drawing.Point(204, 185);
-            this.networkCleartextSuccesfulCheckBox.Name = "networkCleartextSuccesfulCheckBox";
-            this.networkCleartextSuccesfulCheckBox.Size = new System.Drawing.Size(15, 14);
-            this.networkCleartextSuccesfulCheckBox.TabIndex = 21;
-            this.networkCleartextSuccesfulCheckBox.UseVisualStyleBackColor = true;
-            // 
             // networkCleartextFailureCheckBox
             // 
             this.networkCleartextFailureCheckBox.AutoSize = true;
-            this.networkCleartextFailureCheckBox.Location = new System.Drawing.Point(139, 185);
+            this.networkCleartextFailureCheckBox.Location = new System.Drawing.Point(204, 185);
             this.networkCleartextFailureCheckBox.Name = "networkCleartextFailureCheckBox";
             this.networkCleartextFailureCheckBox.Size = new System.Drawing.Size(15, 14);
-            this.networkCleartextFailureCheckBox.TabIndex = 20;
+            this.networkCleartextFailureCheckBox.TabIndex = 21;
             this.networkCleartextFailureCheckBox.UseVisualStyleBackColor = true;
+            // 
+            // networkCleartextSuccesfulCheckBox
+            // 
+            this.networkCleartextSuccesfulCheckBox.AutoSize = true;
+            this.networkCleartextSuccesfulCheckBox.Location = new System.Drawing.Point(139, 185);
+            this.networkCleartextSuccesfulCheckBox.Name = "networkCleartextSuccesfulCheckBox";
+            this.networkCleartextSuccesfulCheckBox.Size = new System.Drawing.Size(15, 14);
+            this.networkCleartextSuccesfulCheckBox.TabIndex = 20;
+            this.networkCleartextSuccesfulCheckBox.UseVisualStyleBackColor = true;
             // 
             // label10
             // 
@@ -377,23 +377,23 @@ namespace LogonReporter
             this.label10.TabIndex = 19;
             this.label10.Text = "NetworkCleartext";
             // 
-            // newCredentialsSuccesfulCheckBox
-            // 
-            this.newCredentialsSuccesfulCheckBox.AutoSize = true;
-            this.newCredentialsSuccesfulCheckBox.Location = new System.Drawing.Point(204, 245);
-            this.newCredentialsSuccesfulCheckBox.Name = "newCredentialsSuccesfulCheckBox";
-            this.newCredentialsSuccesfulCheckBox.Size = new System.Drawing.Size(15, 14);
-            this.newCredentialsSuccesfulCheckBox.TabIndex = 30;
-            this.newCredentialsSuccesfulCheckBox.UseVisualStyleBackColor = true;
-            // 
             // newCredentialsFailureCheckBox
             // 
             this.newCredentialsFailureCheckBox.AutoSize = true;
-            this.newCredentialsFailureCheckBox.Location = new System.Drawing.Point(139, 245);
+            this.newCredentialsFailureCheckBox.Location = new System.Drawing.Point(204, 245);
             this.newCredentialsFailureCheckBox.Name = "newCredentialsFailureCheckBox";
             this.newCredentialsFailureCheckBox.Size = new System.Drawing.Size(15, 14);
-            this.newCredentialsFailureCheckBox.TabIndex = 29;
+            this.newCredentialsFailureCheckBox.TabIndex = 30;
             this.newCredentialsFailureCheckBox.UseVisualStyleBackColor = true;
+            // 
+            // newCredentialsSuccesfulCheckBox
+            // 
+            this.newCredentialsSuccesfulCheckBox.AutoSize = true;
+            this.newCredentialsSuccesfulCheckBox.Location = new System.Drawing.Point(139, 245);
+            this.newCredentialsSuccesfulCheckBox.Name = "newCredentialsSuccesfulCheckBox";
+            this.newCredentialsSuccesfulCheckBox.Size = new System.Drawing.Size(15, 14);
+            this.newCredentialsSuccesfulCheckBox.TabIndex = 29;
+            this.newCredentialsSuccesfulCheckBox.UseVisualStyleBackColor = true;
             // 
             // label11
             // 
@@ -404,23 +404,23 @@ namespace LogonReporter
             this.label11.TabIndex = 28;
             this.label11.Text = "NewCredentials";
             // 
-            // remoteInteractiveSuccesfulCheckBox
-            // 
-            this.remoteInteractiveSuccesfulCheckBox.AutoSize = true;
-            this.remoteInteractiveSuccesfulCheckBox.Location = new System.Drawing.Point(204, 225);
-            this.remoteInteractiveSuccesfulCheckBox.Name = "remoteInteractiveSuccesfulCheckBox";
-            this.remoteInteractiveSuccesfulCheckBox.Size = new System.Drawing.Size(15, 14);
-            this.remoteInteractiveSuccesfulCheckBox.TabIndex = 27;
-            this.remoteInteractiveSuccesfulCheckBox.UseVisualStyleBackColor = true;
-            // 
             // remoteInteractiveFailureCheckBox
             // 
             this.remoteInteractiveFailureCheckBox.AutoSize = true;
-            this.remoteInteractiveFailureCheckBox.Location = new System.Drawing.Point(139, 225);
+            this.remoteInteractiveFailureCheckBox.Location = new System.Drawing.Point(204, 225);
             this.remoteInteractiveFailureCheckBox.Name = "remoteInteractiveFailureCheckBox";
             this.remoteInteractiveFailureCheckBox.Size = new System.Drawing.Size(15, 14);
-            this.remoteInteractiveFailureCheckBox.TabIndex = 26;
+            this.remoteInteractiveFailureCheckBox.TabIndex = 27;
             this.remoteInteractiveFailureCheckBox.UseVisualStyleBackColor = true;
+            // 
+            // remoteInteractiveSuccesfulCheckBox
+            // 
+            this.remoteInteractiveSuccesfulCheckBox.AutoSize = true;
+            this.remoteInteractiveSuccesfulCheckBox.Location = new System.Drawing.Point(139, 225);
+            this.remoteInteractiveSuccesfulCheckBox.Name = "remoteInteractiveSuccesfulCheckBox";
+            this.remoteInteractiveSuccesfulCheckBox.Size = new System.Drawing.Size(15, 14);
+            this.remoteInteractiveSuccesfulCheckBox.TabIndex = 26;
+            this.remoteInteractiveSuccesfulCheckBox.UseVisualStyleBackColor = true;
             // 
             // label12
             // 
@@ -431,23 +431,23 @@ namespace LogonReporter
             this.label12.TabIndex = 25;
             this.label12.Text = "RemoteInteractive";
             // 
-            // cachedInteractiveSuccesfulCheckBox
-            // 
-            this.cachedInteractiveSuccesfulCheckBox.AutoSize = true;
-            this.cachedInteractiveSuccesfulCheckBox.Location = new System.Drawing.Point(204, 205);
-            this.cachedInteractiveSuccesfulCheckBox.Name = "cachedInteractiveSuccesfulCheckBox";
-            this.cachedInteractiveSuccesfulCheckBox.Size = new System.Drawing.Size(15, 14);
-            this.cachedInteractiveSuccesfulCheckBox.TabIndex = 24;
-            this.cachedInteractiveSuccesfulCheckBox.UseVisualStyleBackColor = true;
-            // 
             // cachedInteractiveFailureCheckBox
             // 
             this.cachedInteractiveFailureCheckBox.AutoSize = true;
-            this.cachedInteractiveFailureCheckBox.Location = new System.Drawing.Point(139, 205);
+            this.cachedInteractiveFailureCheckBox.Location = new System.Drawing.Point(204, 205);
             this.cachedInteractiveFailureCheckBox.Name = "cachedInteractiveFailureCheckBox";
             this.cachedInteractiveFailureCheckBox.Size = new System.Drawing.Size(15, 14);
-            this.cachedInteractiveFailureCheckBox.TabIndex = 23;
+            this.cachedInteractiveFailureCheckBox.TabIndex = 24;
             this.cachedInteractiveFailureCheckBox.UseVisualStyleBackColor = true;
+            // 
+            // cachedInteractiveSuccesfulCheckBox
+            // 
+            this.cachedInteractiveSuccesfulCheckBox.AutoSize = true;
+            this.cachedInteractiveSuccesfulCheckBox.Location = new System.Drawing.Point(139, 205);
+            this.cachedInteractiveSuccesfulCheckBox.Name = "cachedInteractiveSuccesfulCheckBox";
+            this.cachedInteractiveSuccesfulCheckBox.Size = new System.Drawing.Size(15, 14);
+            this.cachedInteractiveSuccesfulCheckBox.TabIndex = 23;
+            this.cachedInteractiveSuccesfulCheckBox.UseVisualStyleBackColor = true;
             // 
             // label13
             // 
@@ -494,32 +494,32 @@ namespace LogonReporter
             this.logonTab.Controls.Add(this.label20);
             this.logonTab.Controls.Add(this.label19);
             this.logonTab.Controls.Add(this.label4);
-            this.logonTab.Controls.Add(this.unlockSuccesfulCheckBox);
-            this.logonTab.Controls.Add(this.label1);
             this.logonTab.Controls.Add(this.unlockFailureCheckBox);
+            this.logonTab.Controls.Add(this.label1);
+            this.logonTab.Controls.Add(this.unlockSuccesfulCheckBox);
             this.logonTab.Controls.Add(this.label10);
             this.logonTab.Controls.Add(this.interactiveSuccesfulCheckBox);
             this.logonTab.Controls.Add(this.label9);
-            this.logonTab.Controls.Add(this.networkCleartextFailureCheckBox);
-            this.logonTab.Controls.Add(this.interactiveFailureCheckBox);
-            this.logonTab.Controls.Add(this.serviceSuccessfulCheckBox);
-            this.logonTab.Controls.Add(this.newCredentialsSuccesfulCheckBox);
             this.logonTab.Controls.Add(this.networkCleartextSuccesfulCheckBox);
-            this.logonTab.Controls.Add(this.label5);
+            this.logonTab.Controls.Add(this.interactiveFailureCheckBox);
             this.logonTab.Controls.Add(this.serviceFailureCheckBox);
             this.logonTab.Controls.Add(this.newCredentialsFailureCheckBox);
+            this.logonTab.Controls.Add(this.networkCleartextFailureCheckBox);
+            this.logonTab.Controls.Add(this.label5);
+            this.logonTab.Controls.Add(this.serviceSuccessfulCheckBox);
+            this.logonTab.Controls.Add(this.newCredentialsSuccesfulCheckBox);
             this.logonTab.Controls.Add(this.label13);
             this.logonTab.Controls.Add(this.label6);
             this.logonTab.Controls.Add(this.label8);
             this.logonTab.Controls.Add(this.label11);
-            this.logonTab.Controls.Add(this.cachedInteractiveFailureCheckBox);
-            this.logonTab.Controls.Add(this.networkFailureCheckBox);
-            this.logonTab.Controls.Add(this.batchSuccesfulCheckBox);
-            this.logonTab.Controls.Add(this.remoteInteractiveSuccesfulCheckBox);
             this.logonTab.Controls.Add(this.cachedInteractiveSuccesfulCheckBox);
             this.logonTab.Controls.Add(this.networkSuccesfulCheckBox);
             this.logonTab.Controls.Add(this.batchFailureCheckBox);
             this.logonTab.Controls.Add(this.remoteInteractiveFailureCheckBox);
+            this.logonTab.Controls.Add(this.cachedInteractiveFailureCheckBox);
+            this.logonTab.Controls.Add(this.networkFailureCheckBox);
+            this.logonTab.Controls.Add(this.batchSuccesfulCheckBox);
+            this.logonTab.Controls.Add(this.remoteInteractiveSuccesfulCheckBox);
             this.logonTab.Controls.Add(this.label12);
             this.logonTab.Controls.Add(this.label7);
             this.logonTab.Location = new System.Drawing.Point(4, 22);
@@ -1004,14 +1004,14 @@ namespace LogonReporter
                 // from, or the choices will not survive a load and confirm.
                 MultiAduit logon = new MultiAduit();
                 logon.Interactive = ToAuditType(interactiveSuccesfulCheckBox.Checked, interactiveFailureCheckBox.Checked);
-                logon.Network = ToAuditType(networkFailureCheckBox.Checked, networkSuccesfulCheckBox.Checked);
-                logon.Batch = ToAuditType(batchFailureCheckBox.Checked, batchSuccesfulCheckBox.Checked);
-                logon.Service = ToAuditType(serviceFailureCheckBox.Checked, serviceSuccessfulCheckBox.Checked);
-                logon.Unlock = ToAuditType(unlockFailureCheckBox.Checked, unlockSuccesfulCheckBox.Checked);
-                logon.NetworkCleartext = ToAuditType(networkCleartextFailureCheckBox.Checked, networkCleartextSuccesfulCheckBox.Checked);
-                logon.NewCredentials = ToAuditType(newCredentialsFailureCheckBox.Checked, newCredentialsSuccesfulCheckBox.Checked);
-                logon.RemoteInteractive = ToAuditType(remoteInteractiveFailureCheckBox.Checked, remoteInteractiveSuccesfulCheckBox.Checked);
-                logon.CachedInteractive = ToAuditType(cachedInteractiveFailureCheckBox.Checked, cachedInteractiveSuccesfulCheckBox.Checked);
+                logon.Network = ToAuditType(networkSuccesfulCheckBox.Checked, networkFailureCheckBox.Checked);
+                logon.Batch = ToAuditType(batchSuccesfulCheckBox.Checked, batchFailureCheckBox.Checked);
+                logon.Service = ToAuditType(serviceSuccessfulCheckBox.Checked, serviceFailureCheckBox.Checked);
+                logon.Unlock = ToAuditType(unlockSuccesfulCheckBox.Checked, unlockFailureCheckBox.Checked);
+                logon.NetworkCleartext = ToAuditType(networkCleartextSuccesfulCheckBox.Checked, networkCleartextFailureCheckBox.Checked);
+                logon.NewCredentials = ToAuditType(newCredentialsSuccesfulCheckBox.Checked, newCredentialsFailureCheckBox.Checked);
+                logon.RemoteInteractive = ToAuditType(remoteInteractiveSuccesfulCheckBox.Checked, remoteInteractiveFailureCheckBox.Checked);
+                logon.CachedInteractive = ToAuditType(cachedInteractiveSuccesfulCheckBox.Checked, cachedInteractiveFailureCheckBox.Checked);
                 configuration.Logon = logon;
 
                 // The Session End tab offers only a success option, so each logoff entry is either
@@ -1046,22 +1046,22 @@ namespace LogonReporter
             {
                 interactiveSuccesfulCheckBox.Checked = HasAudit(value.Logon.Interactive, AuditType.Successful);
                 interactiveFailureCheckBox.Checked = HasAudit(value.Logon.Interactive, AuditType.Failure);
-                networkFailureCheckBox.Checked = HasAudit(value.Logon.Network, AuditType.Successful);
-                networkSuccesfulCheckBox.Checked = HasAudit(value.Logon.Network, AuditType.Failure);
-                batchFailureCheckBox.Checked = HasAudit(value.Logon.Batch, AuditType.Successful);
-                batchSuccesfulCheckBox.Checked = HasAudit(value.Logon.Batch, AuditType.Failure);
-                serviceFailureCheckBox.Checked = HasAudit(value.Logon.Service, AuditType.Successful);
-                serviceSuccessfulCheckBox.Checked = HasAudit(value.Logon.Service, AuditType.Failure);
-                unlockFailureCheckBox.Checked = HasAudit(value.Logon.Unlock, AuditType.Successful);
-                unlockSuccesfulCheckBox.Checked = HasAudit(value.Logon.Unlock, AuditType.Failure);
-                networkCleartextFailureCheckBox.Checked = HasAudit(value.Logon.NetworkCleartext, AuditType.Successful);
-                networkCleartextSuccesfulCheckBox.Checked = HasAudit(value.Logon.NetworkCleartext, AuditType.Failure);
-                cachedInteractiveFailureCheckBox.Checked = HasAudit(value.Logon.CachedInteractive, AuditType.Successful);
-                cachedInteractiveSuccesfulCheckBox.Checked = HasAudit(value.Logon.CachedInteractive, AuditType.Failure);
-                remoteInteractiveFailureCheckBox.Checked = HasAudit(value.Logon.RemoteInteractive, AuditType.Successful);
-                remoteInteractiveSuccesfulCheckBox.Checked = HasAudit(value.Logon.RemoteInteractive, AuditType.Failure);
-                newCredentialsFailureCheckBox.Checked = HasAudit(value.Logon.NewCredentials, AuditType.Successful);
-                newCredentialsSuccesfulCheckBox.Checked = HasAudit(value.Logon.NewCredentials, AuditType.Failure);
+                networkSuccesfulCheckBox.Checked = HasAudit(value.Logon.Network, AuditType.Successful);
+                networkFailureCheckBox.Checked = HasAudit(value.Logon.Network, AuditType.Failure);
+                batchSuccesfulCheckBox.Checked = HasAudit(value.Logon.Batch, AuditType.Successful);
+                batchFailureCheckBox.Checked = HasAudit(value.Logon.Batch, AuditType.Failure);
+                serviceSuccessfulCheckBox.Checked = HasAudit(value.Logon.Service, AuditType.Successful);
+                serviceFailureCheckBox.Checked = HasAudit(value.Logon.Service, AuditType.Failure);
+                unlockSuccesfulCheckBox.Checked = HasAudit(value.Logon.Unlock, AuditType.Successful);
+                unlockFailureCheckBox.Checked = HasAudit(value.Logon.Unlock, AuditType.Failure);
+                networkCleartextSuccesfulCheckBox.Checked = HasAudit(value.Logon.NetworkCleartext, AuditType.Successful);
+                networkCleartextFailureCheckBox.Checked = HasAudit(value.Logon.NetworkCleartext, AuditType.Failure);
+                cachedInteractiveSuccesfulCheckBox.Checked = HasAudit(value.Logon.CachedInteractive, AuditType.Successful);
+                cachedInteractiveFailureCheckBox.Checked = HasAudit(value.Logon.CachedInteractive, AuditType.Failure);
+                remoteInteractiveSuccesfulCheckBox.Checked = HasAudit(value.Logon.RemoteInteractive, AuditType.Successful);
+                remoteInteractiveFailureCheckBox.Checked = HasAudit(value.Logon.RemoteInteractive, AuditType.Failure);
+                newCredentialsSuccesfulCheckBox.Checked = HasAudit(value.Logon.NewCredentials, AuditType.Successful);
+                newCredentialsFailureCheckBox.Checked = HasAudit(value.Logon.NewCredentials, AuditType.Failure);
 
                 // Only the Successful bit is read for logoff entries. A Failure bit in the loaded
                 // configuration is ignored and is dropped the next time the getter runs.
