@@ -177,7 +177,7 @@ namespace LogonReporter.Tests
         public void AnalyzerSelectsRecordsByEventTypeAndLogonType()
         {
             CollectConfiguration configuration = new CollectConfiguration();
-            configuration.Logon = new MultiAduit { Interactive = AuditType.None, Network = AuditType.Failure, Batch = AuditType.None, Service = AuditType.None,
+            configuration.Logon = new MultiAudit { Interactive = AuditType.None, Network = AuditType.Failure, Batch = AuditType.None, Service = AuditType.None,
                 Unlock = AuditType.None, NetworkCleartext = AuditType.None, NewCredentials = AuditType.None, RemoteInteractive = AuditType.None, CachedInteractive = AuditType.None };
             EventAnalyzer analyzer = new EventAnalyzer(configuration);
             DateTime t = DateTime.UtcNow;

@@ -1002,7 +1002,7 @@ namespace LogonReporter
                 // which treats its first argument as Successful and its second as Failure. The
                 // setter must read each field back into the same checkboxes the getter wrote it
                 // from, or the choices will not survive a load and confirm.
-                MultiAduit logon = new MultiAduit();
+                MultiAudit logon = new MultiAudit();
                 logon.Interactive = ToAuditType(interactiveSuccesfulCheckBox.Checked, interactiveFailureCheckBox.Checked);
                 logon.Network = ToAuditType(networkSuccesfulCheckBox.Checked, networkFailureCheckBox.Checked);
                 logon.Batch = ToAuditType(batchSuccesfulCheckBox.Checked, batchFailureCheckBox.Checked);
@@ -1016,7 +1016,7 @@ namespace LogonReporter
 
                 // The Session End tab offers only a success option, so each logoff entry is either
                 // Successful or default(AuditType) and never carries Failure.
-                MultiAduit logoff = new MultiAduit();
+                MultiAudit logoff = new MultiAudit();
                 logoff.Interactive = logoffInteractiveSuccesfulCheckBox.Checked ? AuditType.Successful : default(AuditType);
                 logoff.Network = logoffNetworkSuccesfulCheckBox.Checked ? AuditType.Successful : default(AuditType);
                 logoff.Batch = logoffBatchSuccesfulCheckBox.Checked ? AuditType.Successful : default(AuditType);

@@ -7,8 +7,8 @@ namespace LogonReporter
     /// </summary>
     public class CollectConfiguration
     {
-        public MultiAduit Logon = new MultiAduit();
-        public MultiAduit Logoff = new MultiAduit();
+        public MultiAudit Logon = new MultiAudit();
+        public MultiAudit Logoff = new MultiAudit();
         public bool LogoffUserInitiated = true;
         public bool LockedOut = true;
         public bool Unlocked = true;
@@ -16,7 +16,7 @@ namespace LogonReporter
         public AuditType ResetPassword = AuditType.Successful | AuditType.Failure;
 
         /// <summary>
-        /// Network, batch and service logons and logoffs default to failures only. Other MultiAduit
+        /// Network, batch and service logons and logoffs default to failures only. Other MultiAudit
         /// members keep their own defaults.
         /// </summary>
         public CollectConfiguration()

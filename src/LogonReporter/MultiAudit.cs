@@ -1,12 +1,8 @@
 namespace LogonReporter
 {
-	#region References
-
-
-	#endregion
-	public class MultiAduit
+	public class MultiAudit
 	{
-		#region Fileds
+		#region Fields
 
 		/// <summary>
 		/// Each logon type starts with both successful and failed logons audited; a field can be
