@@ -51,7 +51,7 @@ namespace LogonReporter
         /// <summary>
         /// Represents configuration for reporting.
         /// </summary>
-        private CollectConfiguration _mailConfiguration = new CollectConfiguration();
+        private CollectConfiguration _reportingConfiguration = new CollectConfiguration();
         
         /// <summary>
         /// Represents for spicify collect logons from OUs only
@@ -197,10 +197,8 @@ namespace LogonReporter
         /// </summary>
         public CollectConfiguration ReportingConfiguration
         {
-            // The backing field is named for mail, but this is the configuration used for
-            // reporting and alerts.
-            get { return _mailConfiguration; }
-            set { _mailConfiguration = value; }
+            get { return _reportingConfiguration; }
+            set { _reportingConfiguration = value; }
         }
 
         /// <summary>
@@ -415,12 +413,12 @@ namespace LogonReporter
         {
             // USERDNSDOMAIN is only set for a domain logon. Without it the defaults use the
             // placeholder "domain.local".
-            string serverName = System.Environment.GetEnvironmentVariable("USERDNSDOMAIN");
-            serverName = string.IsNullOrEmpty(serverName) ? "domain.local" : serverName.ToLower();
+            string domain = System.Environment.GetEnvironmentVariable("USERDNSDOMAIN");
+            domain = string.IsNullOrEmpty(domain) ? "domain.local" : domain.ToLower();
             TaskInfo taskInfo = new TaskInfo();
             taskInfo._enable = true;
             taskInfo._profile = DefaultProfileName;
-            taskInfo._domain = serverName;
+            taskInfo._domain = domain;
             // By default, logons are collected from domain controllers and servers but not
             // workstations.
             taskInfo._computerType = ComputerType.DomainController | ComputerType.Server;
@@ -429,7 +427,7 @@ namespace LogonReporter
             // configuration is tuned below.
             taskInfo._collectConfiguration = new CollectConfiguration();
             
-            taskInfo._mailConfiguration = new CollectConfiguration();
+            taskInfo._reportingConfiguration = new CollectConfiguration();
             // Reporting defaults: report password changes and resets in both outcomes, report
             // lockouts and unlocks, and report every logon and logoff type only when it fails.
             taskInfo.ReportingConfiguration.ChangePassword = AuditType.Successful | AuditType.Failure;
@@ -460,16 +458,16 @@ namespace LogonReporter
             // keeps its default of false.
             taskInfo._longArchivingPeriod = 1;
             taskInfo._emails = new List<string>();
-            taskInfo._emails.Add("security@" + serverName);
-            taskInfo._smtpFrom = "security@" + serverName;
-            taskInfo._smtpServer = serverName;
+            taskInfo._emails.Add("security@" + domain);
+            taskInfo._smtpFrom = "security@" + domain;
+            taskInfo._smtpServer = domain;
             taskInfo._smtpPort = 25;
             taskInfo._repositoryPath = Path.Combine(Program.WorkFolder, "db");
             // Daily report time is three hours after midnight.
             taskInfo._dailyReportTime = new TimeSpan(3, 0, 0);
             taskInfo._sendMail = false;
             taskInfo._resolveIP = false;
-            taskInfo._reportingEmails.Add("security@" + serverName);
+            taskInfo._reportingEmails.Add("security@" + domain);
             taskInfo._isGranularAudit = false;
             return taskInfo;
         }
