@@ -99,7 +99,7 @@ using LogonReporter.EventFilesProcessing;
 				// Cleaning runs before the database load, so ProcessELMLogs sees the rewritten
 				// files. PrepareCleanAdevtEnvironment also sets m_hasLoader, which ProcessELMLogs
 				// reads.
-				this.GetRemoteDeviceStat();
+				this.ReduceNewAdevtFiles();
 				this.ProcessELMLogs();
 				this.ManageOldEvents();
                 DailyActionState dailyState= new DailyActionState();
@@ -176,10 +176,10 @@ using LogonReporter.EventFilesProcessing;
         /// Merges two file lists by the server name parsed from each file name. For a server that
         /// appears in both lists, the new files replace all of its old ones.
         /// </summary>
-        private List<string> CombineFilepathsList(List<string> m_lstAdevt, List<string> m_toSend) {
+        private List<string> CombineFilepathsList(List<string> newFiles, List<string> oldFiles) {
             var result = new List<string>();
-                var newLastReceivedAdevts = CreateServerFilenamesDictionary(m_lstAdevt);
-                var oldLastReceivedAdevts = CreateServerFilenamesDictionary(m_toSend);
+                var newLastReceivedAdevts = CreateServerFilenamesDictionary(newFiles);
+                var oldLastReceivedAdevts = CreateServerFilenamesDictionary(oldFiles);
                 foreach (var server in newLastReceivedAdevts.Keys)
                     oldLastReceivedAdevts[server] = newLastReceivedAdevts[server];
                 foreach (var server in oldLastReceivedAdevts.Keys)
@@ -206,24 +206,21 @@ using LogonReporter.EventFilesProcessing;
         }
        
         /// <summary>
-        /// Returns the members of setToExcept that have no match in csiilst under the given
+        /// Returns the members of setToExcept that have no match in exceptions under the given
         /// comparer. This is O(n*m), and duplicates in setToExcept are kept.
         /// </summary>
-        private static List<T> CreateRangeExcept<T>(IEnumerable<T> setToExcept, IEnumerable<T> csiilst, IEqualityComparer<T> comparer) {
+        private static List<T> CreateRangeExcept<T>(IEnumerable<T> setToExcept, IEnumerable<T> exceptions, IEqualityComparer<T> comparer) {
             var result = new List<T>();
-            using (var enumeratorSet = setToExcept.GetEnumerator()) {
-                while (enumeratorSet.MoveNext()) {
-                    var member = enumeratorSet.Current;
-                    var isFound = false;
-                    foreach (var exception in csiilst) {
-                        if (comparer.Equals(member, exception)) {
-                            isFound = true;
-                            break;
-                        }
+            foreach (var member in setToExcept) {
+                var isFound = false;
+                foreach (var exception in exceptions) {
+                    if (comparer.Equals(member, exception)) {
+                        isFound = true;
+                        break;
                     }
-                    if (!isFound)
-                       result.Add(member);
                 }
+                if (!isFound)
+                   result.Add(member);
             }
             return result;
         }
@@ -234,25 +231,21 @@ using LogonReporter.EventFilesProcessing;
 		/// </summary>
 		private static List<string> _CleanupDoubles(List<string> lstIn)
 		{
-			string sMem = "";
 			List<string> list = new List<string>();
 			foreach (string computer in lstIn) {
-               sMem = computer;
-               if (!RepositoryLib.Repository.ContainsInListIngoreCase(list, sMem)) {
-                  list.Add(sMem);
+               if (!RepositoryLib.Repository.ContainsInListIngoreCase(list, computer)) {
+                  list.Add(computer);
                } else {
-                  Trace.TraceWarning(Strings.DoubleComputerName + sMem);
+                  Trace.TraceWarning(Strings.DoubleComputerName + computer);
                 }
             }
-            lstIn = list;
-            return lstIn;
+            return list;
 		}
 		
 		private List<string> GetComputersFromSpecificOU(IEnumerable<string> computerList) {
 			var computersFromAllOus = new List<string>();
 			foreach (var ou in m_Task.Ous) {
-				var computersFromOrg1 = ComputerLookup.GetComputerNamesInOu(ou);
-				computersFromAllOus.AddRange(computersFromOrg1);
+				computersFromAllOus.AddRange(ComputerLookup.GetComputerNamesInOu(ou));
 			}
 			Trace.WriteLine(Strings.string1);
 			foreach (var computer in computersFromAllOus)
@@ -276,26 +269,16 @@ using LogonReporter.EventFilesProcessing;
 		
 		private List<string> GetExcludedComputersList(IEnumerable<string> list, string domain)
 		{
-			string sMem = "";
-			List<string> list2 = new List<string>();
-			IEnumerator<string> enumerator = list.GetEnumerator();
-			try {
-				while (enumerator.MoveNext()) {
-					string item = enumerator.Current;
-					sMem = item;
-					// Excluded entries are stored as SIDs and mapped to computer names here. SIDs
-					// that do not resolve are skipped silently.
-					string computerName = ComputerLookup.FindComputerName(sMem, domain);
-					if (!string.IsNullOrEmpty(computerName)) {
-						list2.Add(computerName);
-					}
-				}
-			} finally {
-				if (enumerator != null) {
-					enumerator.Dispose();
+			List<string> computerNames = new List<string>();
+			foreach (string sid in list) {
+				// Excluded entries are stored as SIDs and mapped to computer names here. SIDs
+				// that do not resolve are skipped silently.
+				string computerName = ComputerLookup.FindComputerName(sid, domain);
+				if (!string.IsNullOrEmpty(computerName)) {
+					computerNames.Add(computerName);
 				}
 			}
-			return list2;
+			return computerNames;
 		}
 
 		private void SendEventReports() {
@@ -420,7 +403,7 @@ using LogonReporter.EventFilesProcessing;
 		private void CollectErrorsFromCollector()
 		{
 			Trace.TraceInformation(Strings.workflow_string_21);
-			int num = 0;
+			int reportedCount = 0;
 			string path = string.Empty;
 			Assembly entryAssembly = Assembly.GetEntryAssembly();
 			if (entryAssembly != null) {
@@ -440,10 +423,9 @@ using LogonReporter.EventFilesProcessing;
 					}
 					string strErrorText = report.m_strErrorText.Trim();
 					string strWarning = report.m_strWarning.Trim();
-					// flag: there is error text but the code is 0, so the text is treated as
-					// informational. flag2: there is no warning.
-					bool flag = !string.IsNullOrEmpty(strErrorText) && report.m_iErrorCode == 0;
-					bool flag2 = string.IsNullOrEmpty(strWarning);
+					// Error text with a code of 0 is only informational.
+					bool isInformational = !string.IsNullOrEmpty(strErrorText) && report.m_iErrorCode == 0;
+					bool hasNoWarning = string.IsNullOrEmpty(strWarning);
 					// When neither text nor warning is present after trimming, the code is reset
 					// to 0 and nothing is reported.
 					if (string.IsNullOrEmpty(strErrorText) && string.IsNullOrEmpty(strWarning)) {
@@ -452,16 +434,16 @@ using LogonReporter.EventFilesProcessing;
 						CollectorError item = new CollectorError();
 						item.Server = report.m_strServer;
 						item.EventLog = report.m_strEventLog;
-						if (!flag && !flag2) {
+						if (!isInformational && !hasNoWarning) {
 							string text = Strings.workflow_string_22;
 							if (strErrorText.EndsWith(Strings.workflow_string_23)) {
 								text = Strings.workflow_string_24;
 							}                            
 							item.Message = string.Format(text, strErrorText, strWarning);
-						} else if (flag && !flag2) {
+						} else if (isInformational && !hasNoWarning) {
 							item.Message = strWarning;
-						} else if (!flag) { 
-                            if (flag2) {
+						} else if (!isInformational) { 
+                            if (hasNoWarning) {
                                 item.Message = strErrorText;
                             }
 						}
@@ -470,23 +452,23 @@ using LogonReporter.EventFilesProcessing;
 						Trace.TraceError(Strings.workflow_string_25 + item.ToString());
 						// Either the warning or the error text matching the omission list is
 						// enough to drop the entry. Only the entries that are kept are counted in
-						// num.
-						bool flag3 = omission.IsOmitErrOrWarning(report.m_strWarning);
-						if (flag3) {
+						// reportedCount.
+						bool isOmitted = omission.IsOmitErrOrWarning(report.m_strWarning);
+						if (isOmitted) {
 							Trace.TraceInformation(Strings.workflow_string_26);
                         } else {
-                        	flag3 = omission.IsOmitErrOrWarning(report.m_strErrorText);
-                        	if (flag3) {
+                        	isOmitted = omission.IsOmitErrOrWarning(report.m_strErrorText);
+                        	if (isOmitted) {
                         		Trace.TraceInformation(Strings.ErrorLine132_Skipped2);
                         	} else {
         						this.m_ErrorManager.Add(item);
-        						num++;
+        						reportedCount++;
                         	}
 						}
 					}
 				}
 			}
-			Trace.TraceInformation(Strings.workflow_string_27, num);
+			Trace.TraceInformation(Strings.workflow_string_27, reportedCount);
 		}
 		
 		private EventCollectorLib.Filters _initFilter() {
@@ -525,8 +507,8 @@ using LogonReporter.EventFilesProcessing;
 		{
 			// Events older than one month are removed by default. With long archiving, they are
 			// removed after LongArchivingPeriod months.
-			int num = m_Task.UseLongArchiving ? m_Task.LongArchivingPeriod : 1;
-			DateTime dateTime = DateTime.Now.AddMonths(-num);
+			int months = m_Task.UseLongArchiving ? m_Task.LongArchivingPeriod : 1;
+			DateTime dateTime = DateTime.Now.AddMonths(-months);
 			Trace.TraceInformation(Strings.workflow_start2, dateTime); 		
 			try {
 				if (Directory.Exists(m_Task.FullRepositoryPath)) {
@@ -558,7 +540,7 @@ using LogonReporter.EventFilesProcessing;
             return resultFiles;
         }
 
-		private void GetRemoteDeviceStat() {
+		private void ReduceNewAdevtFiles() {
 			Assembly entryAssembly = Assembly.GetEntryAssembly();
 			if (entryAssembly == null) return; 
 			string path = Path.GetDirectoryName(entryAssembly.Location);					
