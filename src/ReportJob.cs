@@ -54,7 +54,7 @@ using LogonReporter.EventFilesProcessing;
 			Trace.WriteLine(Strings.starting_to_collect_to_repository);
 			EventCollectorLib.Filters filters = null;
 			try {
-				Trace.TraceInformation(Strings.workflow_string_1);                
+				Trace.TraceInformation(Strings.building_filters);                
 				filters = this._initFilter();
 				List<string> list = ComputerLookup.FilterComputersByType(this.m_Task.Domain, this.m_Task.ComputerType);
 				if (this.m_Task.FromOuOnly) {
@@ -70,7 +70,7 @@ using LogonReporter.EventFilesProcessing;
 				Assembly  entryAssembly = Assembly.GetEntryAssembly();
 				if (entryAssembly != null) {
 					path = Path.GetDirectoryName(entryAssembly.Location);
-					path = Path.Combine(path, Strings.category_filename);
+					path = Path.Combine(path, Strings.omit_errors_filename);
 				}
 				Omission omission = new Omission(path);
 				if (list.Count > 0) {
@@ -79,13 +79,13 @@ using LogonReporter.EventFilesProcessing;
 						collector.Collect();
 						this.CollectErrorsFromCollector();
 					} catch(Exception ex) {
-						string msg = string.Format(Strings.workflow_string_3, ex);
+						string msg = string.Format(Strings.collect_error, ex);
 						Trace.TraceError(msg);
 						// Collector failures whose text matches the omission list are traced but
 						// not reported to administrators.
 						bool isOmitted = omission.IsOmitErrOrWarning(msg);
 						if (isOmitted) {
-							Trace.TraceInformation(Strings.ErrorLine132_Skipped2);                
+							Trace.TraceInformation(Strings.error_omitted);                
 						} else {
 							this.m_ErrorManager.Add(new Error(136, msg, Strings.agent_error));                            
 						}
@@ -104,7 +104,7 @@ using LogonReporter.EventFilesProcessing;
 				this.ManageOldEvents();
                 DailyActionState dailyState= new DailyActionState();
 				var statePath = Path.Combine(TaskInfo.SettingsFolder, m_Task.Profile);
-				statePath = Path.Combine(statePath, Strings.flagfilename);
+				statePath = Path.Combine(statePath, Strings.daily_state_filename);
                 dailyState.Load(statePath);
 				// Day-change test: true when the day of the year advanced or the year advanced.
 				// The saved date is from the last report; a year change also passes when the day
@@ -116,13 +116,13 @@ using LogonReporter.EventFilesProcessing;
 				// only mail newly seen errors.
 				bool isTimeToReport = isDayChanged && DateTime.Now.TimeOfDay >= m_Task.DailyReportTime;
 				if (isTimeToReport) {
-					Trace.TraceInformation(Strings.workflow_string_4);
+					Trace.TraceInformation(Strings.daily_report_time);
 	                // The date is saved before archiving and mailing, so a failure later in this
 	                // branch does not repeat the daily report on the next run the same day.
 	                dailyState.DateTime = DateTime.Now;
 	                dailyState.Save(statePath);
 	                var archiveResultArray = SmallDumpsArchiver.Archive(m_Task.FullRepositoryPath, dailyState.LastAdevtFiles);
-	                Trace.TraceInformation(Strings.workflow_string_5,archiveResultArray.Count);
+	                Trace.TraceInformation(Strings.archive_files,archiveResultArray.Count);
 	                
 	                // The saved list keeps, for each server, only the files from the newest
 	                // archive pass. Servers absent from this pass keep their earlier entries.
@@ -138,29 +138,29 @@ using LogonReporter.EventFilesProcessing;
 	                ProcessingNewErrors();
 	                if (m_Task.SendMail) {
 	                    if (Program.TraceLevel > 0)
-	                        Trace.TraceInformation(Strings.workflow_string_6);
+	                        Trace.TraceInformation(Strings.sending_event_reports);
 	                    SendEventReports();    
 	                    if (Program.TraceLevel > 0)
-	                        Trace.TraceInformation(Strings.workflow_string_7);
+	                        Trace.TraceInformation(Strings.event_reports_sent);
 	                }
 	           
 		        // Pruning the database only works when ProcessELMLogs created a saver on this run.
 		        // A failure here is traced and does not stop the run.
 		        try {
 				   if (m_ELMDBSaver != null) {
-					  Trace.WriteLine(Strings.workflow_string_8);
+					  Trace.WriteLine(Strings.deleting_old_db_events);
 					  m_ELMDBSaver.DeleteOldEvents(); 
  				   }   else {
-				      Trace.WriteLine(Strings.workflow_string_9);   
+				      Trace.WriteLine(Strings.no_db_saver);   
 				   }
 	            } catch (Exception ex) {
-	                  Trace.WriteLine(Strings.workflow_string_10 + ex);
+	                  Trace.WriteLine(Strings.delete_old_db_events_error + ex);
                  	}
               
 	           } else {
 	              ProcessingErrors(); 
 	           }
-               Trace.TraceInformation(Strings.workflow_string_11);
+               Trace.TraceInformation(Strings.workflow_finish);
 			} finally {				
 				// Temporary report files are always deleted, even after an exception. Delete
 				// failures are ignored so the remaining files are still removed.
@@ -247,7 +247,7 @@ using LogonReporter.EventFilesProcessing;
 			foreach (var ou in m_Task.Ous) {
 				computersFromAllOus.AddRange(ComputerLookup.GetComputerNamesInOu(ou));
 			}
-			Trace.WriteLine(Strings.string1);
+			Trace.WriteLine(Strings.ou_computers);
 			foreach (var computer in computersFromAllOus)
 				Trace.WriteLine(computer);
 			Trace.WriteLine(Strings.shortline);
@@ -356,14 +356,14 @@ using LogonReporter.EventFilesProcessing;
             // Database loading also needs the full version. Otherwise nothing is loaded and
             // m_ELMDBSaver stays null.
             var isAR = isIT147 && Program.IsFullVersion;                                                                        
-            Trace.TraceInformation(Strings.workflow_string_13
-                             + (isAR?Strings.workflow_string_13_isAR:Strings.workflow_string_13_notAR));
+            Trace.TraceInformation(Strings.loading_to_db
+                             + (isAR?Strings.loading_to_db_on:Strings.loading_to_db_off));
 			if (isAR) {
 				// In loader mode, loading is handed to an external process. The saver is still
 				// created so DeleteOldEvents can run later.
 				if (m_hasLoader) {
 					var process = new Process();
-					var startInfo = new ProcessStartInfo(Strings.workflow_string_15);
+					var startInfo = new ProcessStartInfo(Strings.event_loader);
                     process.StartInfo = startInfo;
                     process.Start();
                     m_ELMDBSaver = new ELM_DBSaver(m_Task.Profile, m_Task.Domain, m_Task.ResolveIP);
@@ -382,14 +382,14 @@ using LogonReporter.EventFilesProcessing;
 						m_ELMDBSaver = new ELM_DBSaver(m_Task.Profile, m_Task.Domain, m_Task.ResolveIP);
 						m_ELMDBSaver.AddLogPaths(files);
 						m_ELMDBSaver.Run();
-						Trace.TraceInformation(Strings.workflow_string_17,m_ELMDBSaver.TotalRecordsImported);
+						Trace.TraceInformation(Strings.records_loaded_to_db,m_ELMDBSaver.TotalRecordsImported);
 					}
 					catch (Exception ex)	{
-						var msg = Strings.workflow_string_16 + ex.Message;
-						Trace.TraceError(msg +Strings.workflow_string_20+ ex.StackTrace);
+						var msg = Strings.load_to_db_error + ex.Message;
+						Trace.TraceError(msg +Strings.stack_trace+ ex.StackTrace);
 						// A SqlException numbered 1105 is reported with its own message and code.
 						// Every other failure is reported as error 140.
-						if (ex.GetType().Name == Strings.workflow_string_19 &&
+						if (ex.GetType().Name == Strings.sql_exception_type &&
 						    ((SqlException) ex).Number == 1105) {
 							m_ErrorManager.Add(new Error(1105, ResourceStrings.GetMessage60(), Strings.agent_error));						    
 						} else {
@@ -402,13 +402,13 @@ using LogonReporter.EventFilesProcessing;
 
 		private void CollectErrorsFromCollector()
 		{
-			Trace.TraceInformation(Strings.workflow_string_21);
+			Trace.TraceInformation(Strings.collecting_collector_errors);
 			int reportedCount = 0;
 			string path = string.Empty;
 			Assembly entryAssembly = Assembly.GetEntryAssembly();
 			if (entryAssembly != null) {
 				path = Path.GetDirectoryName(entryAssembly.Location);
-				path = Path.Combine(path, Strings.category_filename);
+				path = Path.Combine(path, Strings.omit_errors_filename);
 			}
 			Omission omission = new Omission(path);
 			foreach (EventCollector.CollectReport report in EventCollector.m_lstReport) {
@@ -435,9 +435,9 @@ using LogonReporter.EventFilesProcessing;
 						item.Server = report.m_strServer;
 						item.EventLog = report.m_strEventLog;
 						if (!isInformational && !hasNoWarning) {
-							string text = Strings.workflow_string_22;
-							if (strErrorText.EndsWith(Strings.workflow_string_23)) {
-								text = Strings.workflow_string_24;
+							string text = Strings.error_and_warning;
+							if (strErrorText.EndsWith(Strings.sentence_end)) {
+								text = Strings.sentence_and_warning;
 							}                            
 							item.Message = string.Format(text, strErrorText, strWarning);
 						} else if (isInformational && !hasNoWarning) {
@@ -449,17 +449,17 @@ using LogonReporter.EventFilesProcessing;
 						}
 						item.Code = report.m_iErrorCode;
 						item.DateTime = report.m_tm;
-						Trace.TraceError(Strings.workflow_string_25 + item.ToString());
+						Trace.TraceError(Strings.collector_error + item.ToString());
 						// Either the warning or the error text matching the omission list is
 						// enough to drop the entry. Only the entries that are kept are counted in
 						// reportedCount.
 						bool isOmitted = omission.IsOmitErrOrWarning(report.m_strWarning);
 						if (isOmitted) {
-							Trace.TraceInformation(Strings.workflow_string_26);
+							Trace.TraceInformation(Strings.warning_omitted);
                         } else {
                         	isOmitted = omission.IsOmitErrOrWarning(report.m_strErrorText);
                         	if (isOmitted) {
-                        		Trace.TraceInformation(Strings.ErrorLine132_Skipped2);
+                        		Trace.TraceInformation(Strings.error_omitted);
                         	} else {
         						this.m_ErrorManager.Add(item);
         						reportedCount++;
@@ -468,7 +468,7 @@ using LogonReporter.EventFilesProcessing;
 					}
 				}
 			}
-			Trace.TraceInformation(Strings.workflow_string_27, reportedCount);
+			Trace.TraceInformation(Strings.collector_errors_reported, reportedCount);
 		}
 		
 		private EventCollectorLib.Filters _initFilter() {
@@ -509,7 +509,7 @@ using LogonReporter.EventFilesProcessing;
 			// removed after LongArchivingPeriod months.
 			int months = m_Task.UseLongArchiving ? m_Task.LongArchivingPeriod : 1;
 			DateTime dateTime = DateTime.Now.AddMonths(-months);
-			Trace.TraceInformation(Strings.workflow_start2, dateTime); 		
+			Trace.TraceInformation(Strings.removing_old_events, dateTime); 		
 			try {
 				if (Directory.Exists(m_Task.FullRepositoryPath)) {
 					string[] directories = Directory.GetDirectories(m_Task.FullRepositoryPath);
@@ -524,7 +524,7 @@ using LogonReporter.EventFilesProcessing;
 					Trace.TraceInformation(Strings.nothing_to_do);
 				}
 			} catch (Exception ex) {
-				Trace.TraceError(string.Format(Strings.workflow_error1, ex));
+				Trace.TraceError(string.Format(Strings.remove_old_events_error, ex));
 			}
 		}
         
