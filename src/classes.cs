@@ -246,11 +246,11 @@ sealed class OmitFilter : LogonReporter.EventProcessing.IEventOmiter
                 Match matchResult = Regex.Match(omitRuleStr, @"(?<!\\)\w+\s*=", RegexOptions.IgnoreCase);
                 if (matchResult.Success)
                 {
-                    foreach (FieldsEnum omitList in Enum.GetValues(typeof(OmitFilter.FieldsEnum)))
+                    foreach (FieldsEnum field in Enum.GetValues(typeof(OmitFilter.FieldsEnum)))
                     {
                         // The field name must start the line with no leading spaces, and case is
                         // ignored.
-                        matchResult = Regex.Match(omitRuleStr, @"^(" + omitList.ToString() + @")\s*=([^#]+)", RegexOptions.IgnoreCase);
+                        matchResult = Regex.Match(omitRuleStr, @"^(" + field.ToString() + @")\s*=([^#]+)", RegexOptions.IgnoreCase);
                         if (matchResult.Success)
                         {
                             if (matchResult.Groups == null || matchResult.Groups.Count < 2)
@@ -259,9 +259,9 @@ sealed class OmitFilter : LogonReporter.EventProcessing.IEventOmiter
                             // Group 2 holds the pattern after "=".
                             string value = matchResult.Groups[2].Value.Trim();
                             
-                            if (!omitedFields.ContainsKey(omitList)) 
-                                omitedFields[omitList] = new StringCollection();
-                            omitedFields[omitList].Add(value);
+                            if (!omitedFields.ContainsKey(field)) 
+                                omitedFields[field] = new StringCollection();
+                            omitedFields[field].Add(value);
                             break;
                         }
                     }
@@ -286,9 +286,9 @@ sealed class GzipLogReader : IDisposable
 {
     private IEnumerable<string> filePaths;
     private List<string> filePathsDone = new List<string>();
-    private FileStream csvFileStream;
+    private FileStream fileStream;
     private GZipInputStream gzInputStream;
-    private StreamReader csvFileReader;
+    private StreamReader fileReader;
     private bool eofFlag;
     private bool firstRowIteration = true;
 
@@ -337,38 +337,38 @@ sealed class GzipLogReader : IDisposable
     /// </summary>
     public List<string> ReadLines(uint recordsCount)
     {
-        List<string> csvRecordStrList = new List<string>();
+        List<string> lines = new List<string>();
         do
         {
             // A new file is opened whenever the current one ends and more files remain; opening a
             // file does not read a line in the same pass.
-            if (firstRowIteration || (csvFileReader.EndOfStream && !NoFilesLeft()))
+            if (firstRowIteration || (fileReader.EndOfStream && !NoFilesLeft()))
             {
                 firstRowIteration = false;
 
                 string nextFile = TakeNextFile();
 
-                if (csvFileReader != null)
-                    csvFileReader.Close();
+                if (fileReader != null)
+                    fileReader.Close();
 
-                csvFileStream = new FileStream(nextFile, FileMode.Open);
-                gzInputStream = new GZipInputStream(csvFileStream);
-                csvFileReader = new StreamReader(gzInputStream);
+                fileStream = new FileStream(nextFile, FileMode.Open);
+                gzInputStream = new GZipInputStream(fileStream);
+                fileReader = new StreamReader(gzInputStream);
             }
             else
             {
-                string csvLine = csvFileReader.ReadLine();
+                string line = fileReader.ReadLine();
                 // The end is reached only when the current stream is drained and no files remain.
-                eofFlag = csvFileReader.EndOfStream && NoFilesLeft();
+                eofFlag = fileReader.EndOfStream && NoFilesLeft();
 
                 // Empty lines are dropped and do not count toward recordsCount.
-                if (!String.IsNullOrEmpty(csvLine))
-                    csvRecordStrList.Add(csvLine);
+                if (!String.IsNullOrEmpty(line))
+                    lines.Add(line);
             }
         }
-        while (!eofFlag && csvRecordStrList.Count < recordsCount);
+        while (!eofFlag && lines.Count < recordsCount);
 
-        return csvRecordStrList;
+        return lines;
     }
 
     /// <summary>
@@ -376,12 +376,12 @@ sealed class GzipLogReader : IDisposable
     /// </summary>
     public void Dispose()
     {
-        if (csvFileReader != null)
-            csvFileReader.Close();
+        if (fileReader != null)
+            fileReader.Close();
         if (gzInputStream != null)
             gzInputStream.Close();
-        if (csvFileStream != null)
-            csvFileStream.Close();
+        if (fileStream != null)
+            fileStream.Close();
     }
 }
 #endregion

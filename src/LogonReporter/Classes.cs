@@ -330,7 +330,7 @@ namespace LogonReporter
 
 
 
-        #region GetFilterType (for rules)
+        #region GetLogonTypeIndex (for rules)
 
 
         /// <summary>
@@ -339,7 +339,7 @@ namespace LogonReporter
         /// <param name="eventID"></param>
         /// <param name="eventType"></param>
         /// <returns></returns>
-        public static int GetFilterType(uint eventID, ushort eventType)
+        public static int GetLogonTypeIndex(uint eventID, ushort eventType)
         {
             // These IDs carry no logon type, so the caller gets -1 whatever the event type is.
             switch (eventID)
@@ -357,14 +357,14 @@ namespace LogonReporter
                     return -1;
             }
 
-            // 8 and 16 are the audit success and audit failure event type values. Any other value,
+            // Only the audit success and audit failure types carry an index. Any other value,
             // including a mask with both bits set, returns -1.
             switch (eventType)
             {
                 // The indexes here must stay in step with the InsertionString positions used in
                 // GetFiltersSuccess and GetLogoffFilters. If they drift apart, rule matching reads
                 // the wrong string.
-                case 8: //success
+                case (ushort)EventType.EVENTLOG_AUDIT_SUCCESS:
                     switch (eventID)
                     {
                         case 528:
@@ -378,7 +378,7 @@ namespace LogonReporter
                         default:
                             return -1;
                     }
-                case 16: //failure
+                case (ushort)EventType.EVENTLOG_AUDIT_FAILURE:
                     // Every failure ID other than 4625 is assumed to hold the logon type at index
                     // 3, matching GetFiltersFailed. An unrelated failure ID therefore also gets 3,
                     // not -1.
@@ -399,7 +399,7 @@ namespace LogonReporter
 
     sealed class EventReport
     {
-        private string str;
+        private string summaryTable;
         private string[] columnHeaders;
         private ICollection<LogonReporter.EventProcessing.NLREventRecord> events;
 
@@ -408,7 +408,7 @@ namespace LogonReporter
             this.events = events;
             // In the order GetEventRowData fills the cells.
             columnHeaders = new string[] { "Computer", "User", "Date", "Target computer", "Logon type", "Description" };
-            str = getSummaryTableContent();
+            summaryTable = getSummaryTableContent();
         }
 
         #region ToString
@@ -416,7 +416,7 @@ namespace LogonReporter
 
         public string GetTitle()
         {
-            return str;
+            return summaryTable;
         }
 
         string[] GetEventRowData(LogonReporter.EventProcessing.NLREventRecord record)
@@ -440,7 +440,7 @@ namespace LogonReporter
 
         private string getSummaryTableContent()
         {
-            string sbCount = String.Empty;
+            string table = String.Empty;
 
             // With no events, an empty string is returned rather than a table holding only
             // headers.
@@ -451,10 +451,10 @@ namespace LogonReporter
                 foreach (LogonReporter.EventProcessing.NLREventRecord rec in events)
                     tblSummary.AddRow(GetEventRowData(rec));
 
-                sbCount = tblSummary.ToString();
+                table = tblSummary.ToString();
             }
 
-            return sbCount;
+            return table;
         }
 
 
@@ -465,7 +465,7 @@ namespace LogonReporter
 
         public override string ToString()
         {
-            return str;
+            return summaryTable;
         }
 
 
@@ -497,26 +497,24 @@ namespace LogonReporter
     /// </summary>
     sealed class FilteringEventRewriter : LogonReporter.EventFilesProcessing.EventRewriter
     {
-        private LogonReporter.EventAnalyzing.EventAnalyzer analizer;
+        private LogonReporter.EventAnalyzing.EventAnalyzer analyzer;
         private LogonReporter.EventProcessing.IEventOmiter omiter;
 
-        public FilteringEventRewriter(CollectConfiguration configuration, LogonReporter.EventProcessing.IEventOmiter omitGenerator)
+        public FilteringEventRewriter(CollectConfiguration configuration, LogonReporter.EventProcessing.IEventOmiter eventOmiter)
         {
-            analizer = new LogonReporter.EventAnalyzing.EventAnalyzer(configuration);
-            omiter = omitGenerator;
+            analyzer = new LogonReporter.EventAnalyzing.EventAnalyzer(configuration);
+            omiter = eventOmiter;
         }
 
         /// <summary>
-        /// The target file sits in the source directory and always takes the .ics extension; the
-        /// source extension is read but not used. For example, a source "C:\logs\A.ics" becomes
-        /// "C:\logs\A_&lt;suffix&gt;.ics".
+        /// The target file sits in the source directory and always takes the .ics extension. For
+        /// example, a source "C:\logs\A.ics" becomes "C:\logs\A_&lt;suffix&gt;.ics".
         /// </summary>
         protected override string CreateTargetFileName(string sourceFilePath)
         {
             string directory = Path.GetDirectoryName(sourceFilePath);
             string sourceFileName = Path.GetFileNameWithoutExtension(sourceFilePath);
 
-            string sourceFileExtension = Path.GetExtension(sourceFilePath);
             string targetFileName = String.Format("{0}_{1}.ics", sourceFileName, StringDecoder.LookupString(732153539));
             return Path.Combine(directory, targetFileName);
         }
@@ -529,7 +527,7 @@ namespace LogonReporter
             // rejected by the omit check are never analyzed.
             if (omiter.IsOmitListEmpty() || omiter.IsRecordFit(record))
             {
-                if (analizer.IsRecordMatch(record))
+                if (analyzer.IsRecordMatch(record))
                     WriteEventRecord(eventRecordString);
             }
         }
@@ -575,8 +573,7 @@ namespace LogonReporter
             /// </summary>
             public int Compare(EventFileInfo x, EventFileInfo y)
             {
-                EventFileInfo xx = x;
-                return xx.EndTime.CompareTo(y.EndTime);
+                return x.EndTime.CompareTo(y.EndTime);
             }
         }
     }

@@ -46,7 +46,7 @@ namespace LogonReporter.EventAnalyzing
 
                 // A result of -1 means the event has no insertion-string check, so the ID and type
                 // match is enough.
-                int pos = FilterFactory.GetFilterType(record.EventID, record.EventType);
+                int pos = FilterFactory.GetLogonTypeIndex(record.EventID, record.EventType);
 
                 if (pos > -1)
                 {

@@ -23,7 +23,7 @@ namespace LogonReporter.EventFilesProcessing
         public AdevtReducer(IEventOmiter omiter)
         {
             _omiter = omiter;
-            // The event IDs whose logon type FilterFactory.GetFilterType reads from an insertion
+            // The event IDs whose logon type FilterFactory.GetLogonTypeIndex reads from an insertion
             // string; their strings are padded so that the analyzer's index is always there.
             _increaseISEventIDs = new List<uint> { 528, 529, 530, 531, 532, 533, 534, 535, 536, 537, 538, 539, 540, 4624, 4625, 4634 };
             // The user-initiated logoffs.

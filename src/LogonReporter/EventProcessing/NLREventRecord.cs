@@ -57,7 +57,7 @@ namespace LogonReporter.EventProcessing
                 record.SetString(int.Parse(match.Groups[1].Value), AD_Utils.UnescapeString(match.Groups[2].Value));
 
             // The logon type is the insertion string that the filters of this event ID read.
-            int pos = FilterFactory.GetFilterType(record.EventID, record.EventType);
+            int pos = FilterFactory.GetLogonTypeIndex(record.EventID, record.EventType);
             if (pos > 0 && pos <= record.Strings.Count)
             {
                 string type = record.Strings[pos - 1];
