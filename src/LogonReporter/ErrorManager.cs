@@ -124,8 +124,7 @@ namespace LogonReporter
                     CollectorError collector_error = err as CollectorError;
                     if (collector_error == null)
                     {
-                        string message = GetFormattedMessage(err.Message);
-                        result.Append(message);
+                        result.Append(GetFormattedMessage(err.Message));
                         result.Append("<br/>");
                     }
                     else
@@ -215,18 +214,18 @@ namespace LogonReporter
 
             foreach (Error error in _errors)
             {
-                bool isnewerror = false;
+                bool isReported = false;
 
                 foreach (Error reported_error in _reported_errors)
                 {
                     if (reported_error.Equals(error))
                     {
-                        isnewerror = true;
+                        isReported = true;
                         break;
                     }
                 }
 
-                if (!isnewerror) new_errors.Add(error);
+                if (!isReported) new_errors.Add(error);
             }
 
             // The new errors are saved as reported before the result is returned, so a second call
@@ -237,7 +236,7 @@ namespace LogonReporter
             XmlUtility.WriteToFile(str, _storage_file_name);
             // With a nonzero delta the errors are still recorded but not returned, which keeps
             // them out of this report.
-            if (error_timedelta != 0) new_errors.Clear(); ;
+            if (error_timedelta != 0) new_errors.Clear();
 
             return new_errors;
         }

@@ -97,8 +97,8 @@ namespace LogonReporter
 			{
 				// The vendor key is checked first and the product key second. If neither holds a
 				// number, tracing falls back to level 0.
-				if (!Int32.TryParse(GetRegistryValue(StringDecoder.LookupString(732146413) + ProductCode, "TraceLevel"), out TraceLevel)
-					&& !Int32.TryParse(GetRegistryValue(StringDecoder.LookupString(732146356) + ProductCode, "TraceLevel"), out TraceLevel))
+				if (!Int32.TryParse(GetRegistryValue(UpdaterRegKeyUsers + ProductCode, "TraceLevel"), out TraceLevel)
+					&& !Int32.TryParse(GetRegistryValue(UpdaterRegKeyDefs + ProductCode, "TraceLevel"), out TraceLevel))
 				{
 					TraceLevel = 0;
 				}
@@ -192,8 +192,8 @@ namespace LogonReporter
 		/// </summary>
 		private static void MergeLocalSettingToVendorSettings(string localValueName, string productCode)
 		{
-			string path_vendor = StringDecoder.LookupString(732146413) + productCode;
-			string path_product = StringDecoder.LookupString(732146356) + productCode;
+			string path_vendor = UpdaterRegKeyUsers + productCode;
+			string path_product = UpdaterRegKeyDefs + productCode;
 
 			string subkeyname = path_vendor;
 			string value = GetRegistryValue(path_vendor, localValueName);
@@ -230,18 +230,16 @@ namespace LogonReporter
 		/// </summary>
 		public static string GetRegistryValue(string full_path, string ValueName)
 		{
+			string value = string.Empty;
+			using (RegistryKey key = Registry.LocalMachine.OpenSubKey(full_path))
+			if (key != null)
 			{
-				string value = string.Empty;
-				using (RegistryKey key = Registry.LocalMachine.OpenSubKey(full_path))
-				if (key != null)
-				{
-					object rawValue = key.GetValue(ValueName);
-					if (rawValue != null)
-						value = rawValue.ToString();
-				}
-
-				return value;
+				object rawValue = key.GetValue(ValueName);
+				if (rawValue != null)
+					value = rawValue.ToString();
 			}
+
+			return value;
 		}
 
 		private static void InitErrorManager(TaskInfo profile)
@@ -283,10 +281,10 @@ namespace LogonReporter
 					break;
 				case ApplicationComponent.DbImporter:
 					update.StartUpdate(About.licenseHelperInfo, false);
-					DBImporter DBImporter = new DBImporter(profile);
-					if (DBImporter.EventsFound)
+					DBImporter importer = new DBImporter(profile);
+					if (importer.EventsFound)
 					{
-						Application.Run(DBImporter);
+						Application.Run(importer);
 					}
 					break;
 				default:
