@@ -42,7 +42,7 @@ namespace LogonReporter
         /// <summary>
         /// Size of the fixed part of each record written in WriteRecord, before the source name.
         /// </summary>
-        uint finalRecordsBlock = 0x38;
+        uint fixedRecordSize = 0x38;
 
         /// <summary>
         /// The record of the last SaveEvent call, read by WriteRecord. Each call starts a new one.
@@ -262,11 +262,11 @@ namespace LogonReporter
         {
             byte[] sid = null;
 
-            uint strMessagesLength = (uint)(record.EventSource.Length + 1) * 2;
+            uint sourceNameLength = (uint)(record.EventSource.Length + 1) * 2;
             uint compNameLength = (uint)(record.Computer.Length + 1) * 2;
 
             uint sidLength = 0;
-            uint strArraySize = finalRecordsBlock + strMessagesLength + compNameLength;
+            uint sidOffset = fixedRecordSize + sourceNameLength + compNameLength;
 
             // A SID that fails to parse is left out. Its length stays 0, so the offsets below
             // still match what is written.
@@ -279,18 +279,16 @@ namespace LogonReporter
                     sid = new byte[nsid.BinaryLength];
                     nsid.GetBinaryForm(sid, 0);
 
-                    int lsid = nsid.BinaryLength;
-                    sidLength = (uint)lsid;
+                    sidLength = (uint)nsid.BinaryLength;
 
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    string msg = ex.Message;
                 }
             }
 
             // Strings start right after the SID, and the SID right after the two names.
-            uint startData = strArraySize + sidLength;
+            uint stringOffset = sidOffset + sidLength;
 
             uint stringsLenth = 0;
             if (record.Strings.Count > 0)
@@ -303,7 +301,7 @@ namespace LogonReporter
 
             // Example: 56 + "Security" 18 + "PC1" 8 + string "x" 4 = 86. Padding is 2, giving 88,
             // then 92 with the trailing length.
-            uint recordLength = finalRecordsBlock + strMessagesLength + compNameLength + sidLength + stringsLenth;
+            uint recordLength = fixedRecordSize + sourceNameLength + compNameLength + sidLength + stringsLenth;
 
             // check alignment
             uint paddingSize = 4 - recordLength % 4;
@@ -325,13 +323,13 @@ namespace LogonReporter
             bw.Write(record.EventCategory);  // eventCategory
             bw.Write(Convert.ToUInt16(0));  // reservedFlags
             bw.Write(Convert.ToUInt32(0));  // closingRecordNumber
-            bw.Write(startData);  // stringOffset
+            bw.Write(stringOffset);
             bw.Write(sidLength); // sizeOfSid
-            bw.Write(strArraySize);  // sidOffset
+            bw.Write(sidOffset);
             bw.Write(Convert.ToUInt32(0));  // dataLength
             bw.Write(Convert.ToUInt32(0));
 
-            WriteString(record.EventSource.ToString());
+            WriteString(record.EventSource);
             WriteString(record.Computer);
 
             if (sid != null)
