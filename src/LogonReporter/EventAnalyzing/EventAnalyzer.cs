@@ -26,7 +26,7 @@ namespace LogonReporter.EventAnalyzing
         /// </summary>
         public bool IsRecordMatch(NLREventRecord record)
         {
-            bool valid_filter_failure;
+            bool keywordMismatch;
             foreach (Filter filter in _filters)
             {
                 if (filter.EventID != record.EventID ||
@@ -36,12 +36,12 @@ namespace LogonReporter.EventAnalyzing
                 // the filter asks for failure or success and the matching keyword bit is set.
                 if (record.EventType == 0)
                 {
-                    valid_filter_failure = true;
+                    keywordMismatch = true;
                     if (((filter.EventType & EventType.EVENTLOG_AUDIT_FAILURE) == EventType.EVENTLOG_AUDIT_FAILURE) && ((record.Keywords & AuditFailureKeyword) == AuditFailureKeyword))
-                        valid_filter_failure = false;
+                        keywordMismatch = false;
                     if (((filter.EventType & EventType.EVENTLOG_AUDIT_SUCCESS) == EventType.EVENTLOG_AUDIT_SUCCESS) && ((record.Keywords & AuditSuccessKeyword) == AuditSuccessKeyword))
-                        valid_filter_failure = false;
-                    if (valid_filter_failure) continue;
+                        keywordMismatch = false;
+                    if (keywordMismatch) continue;
                 }
 
                 // A result of -1 means the event has no insertion-string check, so the ID and type
