@@ -26,10 +26,10 @@ namespace LogonReporter
         /// Serializes adds from the worker threads, since List is not thread-safe.
         /// </summary>
         private static Mutex m_reportlistMutex = new Mutex();
-        private static void AddCollectReport(CollectReport longsrv)
+        private static void AddCollectReport(CollectReport report)
         {
             m_reportlistMutex.WaitOne();
-            m_lstReport.Add(longsrv);
+            m_lstReport.Add(report);
             m_reportlistMutex.ReleaseMutex();
         }
 
@@ -71,10 +71,6 @@ namespace LogonReporter
         public void Collect(string prName)
         {
             List<ServerCollector> subs = new List<ServerCollector>();
-
-            int maxWorkerThreads = 0, maxExchangeThreads = 0;
-            // The values read here are not used afterwards.
-            ThreadPool.GetMaxThreads(out maxWorkerThreads, out maxExchangeThreads);
 
             foreach (string server in _servers)
             {
@@ -248,7 +244,7 @@ namespace LogonReporter
                 try
                 {
                     // Each server's events go to their own subfolder, savePath\server\.
-                    string tmpFilePath = _default_params.savePath + "\\" + _server + "\\";
+                    string serverFolder = _default_params.savePath + "\\" + _server + "\\";
                     bool granularAuditProblems = false;
                     CollectEngineLib.ICollectEngine collectorEngine = new CollectEngineLib.CollectEngineClass();
                     bool useAgent = false;
@@ -273,7 +269,7 @@ namespace LogonReporter
                     }
                     CollectEngineLib.CollectSession session = collectorEngine.CreateSession(_server, useAgent);
 
-                    System.Collections.Generic.List<string> ls = new System.Collections.Generic.List<string>();
+                    List<string> taskIds = new List<string>();
                     List<string> auditsettings = new List<string>();
                     foreach (string eventLogName in _default_params.eventLogNames)
                     {
@@ -281,11 +277,11 @@ namespace LogonReporter
                         // If the repository finds nothing stored, collection starts with index 0
                         // and timestamp 0xFFFFFFFF.
                         uint lastTimeWritten = 0xFFFFFFFF;
-                        Repository.GetLastStoredEvent(tmpFilePath, _server, eventLogName, ref lastIndex, ref lastTimeWritten);
+                        Repository.GetLastStoredEvent(serverFolder, _server, eventLogName, ref lastIndex, ref lastTimeWritten);
                         EventCollectorLib.ITaskConfig config = new EventCollectorLib.TaskConfigClass();
                         System.Diagnostics.Trace.TraceInformation($"Collect: Starting Collecting events from {_server}.");
                         System.Diagnostics.Trace.TraceInformation($"Collect: lastIndex={lastIndex}, lastModified={Repository.DWORDToTime(lastTimeWritten)}");
-                        config.SetSavePath(tmpFilePath);
+                        config.SetSavePath(serverFolder);
                         config.SetEventLog(eventLogName);
                         config.SetLastPosition(lastIndex, lastTimeWritten);
                         config.SetFilter(_default_params.filterText);
@@ -313,8 +309,8 @@ namespace LogonReporter
                         config.SeekLastFirstRun = false;
                         string task = config.Commit();
 
-                        ls.Add(session.AddTask(task));
-                    };
+                        taskIds.Add(session.AddTask(task));
+                    }
 
                     // The " for Active Directory" suffix is removed from the product code before
                     // it is passed to Run.
@@ -322,10 +318,10 @@ namespace LogonReporter
 
                     // Проверка результатов
                     System.Diagnostics.Trace.TraceInformation($"Collect: Session on '{_server}' finished.");
-                    for (int i = 0; i < ls.Count; i++)
+                    for (int i = 0; i < taskIds.Count; i++)
                     {
                         EventCollectorLib.ITaskResult taskResult = new EventCollectorLib.TaskResultClass();
-                        taskResult.Init(session.GetTaskResult(ls[i]));
+                        taskResult.Init(session.GetTaskResult(taskIds[i]));
                         CollectReport rep = new CollectReport
                         {
                             m_strServer = _server
