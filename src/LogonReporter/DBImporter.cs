@@ -61,19 +61,15 @@ namespace LogonReporter
             // ti must be set before the scan below, because FullRepositoryPath comes from it.
             ti = taskInfo;
 
-            FolderScanner _wsp;
-            IEnumerable<string> wsps;
             // Each subfolder name in the repository becomes a year choice. A scan failure is only
             // traced and leaves the list empty.
             try
             {
-                _wsp = new FolderScanner(ti.FullRepositoryPath);
+                FolderScanner scanner = new FolderScanner(ti.FullRepositoryPath);
 
-                wsps = _wsp.ListSubfolderNames();
-
-                foreach (string wsp in wsps)
+                foreach (string year in scanner.ListSubfolderNames())
                 {
-                    cbYear.Items.Add(wsp);
+                    cbYear.Items.Add(year);
                 }
             }
             catch (Exception ex)
@@ -204,7 +200,7 @@ namespace LogonReporter
             btnConfigure.Click += new EventHandler( (m,args) => 
             {
                 DB_Utils.SetScriptName( "selectdevtinfo" );
-                DB_Utils.ConfigureDB("selectdevtinfo", Program.ProductCode + "_SVRprprt", false, ((int)Program.ProductId), nMode , this, true);
+                DB_Utils.ConfigureDB("selectdevtinfo", Program.ProductCode + "_SVRprprt", false, Program.ProductId, nMode , this, true);
                 try
                 {
                     CheckProductVersion();
@@ -445,8 +441,8 @@ namespace LogonReporter
         // Get adevt log file names
         List<string> GetLogFileList()
         {
-            FolderScanner base_obj = new FolderScanner(ti.FullRepositoryPath);
-            List<string> lstall = base_obj.ListFilesInSubfolder(cbYear.SelectedItem.ToString());
+            FolderScanner scanner = new FolderScanner(ti.FullRepositoryPath);
+            List<string> lstall = scanner.ListFilesInSubfolder(cbYear.SelectedItem.ToString());
             // A file is kept when its start or end time falls within df..dt, or it spans the whole
             // range. Files that cannot be read are traced and left out.
             List<string> lst = lstall.FindAll(delegate(string p)
@@ -467,7 +463,7 @@ namespace LogonReporter
 
                     return fDateIsBetween;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     Trace.TraceInformation("Cannot read: " + p);
                     return false;
