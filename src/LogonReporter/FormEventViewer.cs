@@ -17,7 +17,7 @@ namespace LogonReporter
         #region Members
         
         private bool m_EventsFound = false;
-        private string m_Filename = string.Empty;
+        private string m_RepositoryPath = string.Empty;
         private string m_Profile = string.Empty;
         #endregion
 
@@ -38,18 +38,17 @@ namespace LogonReporter
 
             m_Profile = profile; 
             
-            m_Filename = path;
-            FolderScanner evu;
+            m_RepositoryPath = path;
 
             // A scan failure is only traced. It then falls through to the empty-list warning
             // below, the same as a folder with no subfolders.
             try
             {
-                evu = new FolderScanner(m_Filename);
+                FolderScanner scanner = new FolderScanner(m_RepositoryPath);
 
-                foreach (string es in evu.ListSubfolderNames())
+                foreach (string year in scanner.ListSubfolderNames())
                 {
-                    m_cmbSource.Items.Add(es);
+                    m_cmbSource.Items.Add(year);
                 }
             }
             catch (Exception ex)
@@ -70,7 +69,7 @@ namespace LogonReporter
                 string msg = string.Format(ResourceStrings.GetMessage19(), StringDecoder.LookupString(732138097));
                 MessageBox.Show(msg, Program.Title, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 // Logs which path produced no categories, since the message box does not name it.
-                Trace.TraceInformation("FormEventViewer: Log file " + m_Filename);
+                Trace.TraceInformation("FormEventViewer: Log file " + m_RepositoryPath);
             }           
         }    
 
@@ -95,9 +94,9 @@ namespace LogonReporter
         private void OpenExcel(string filePath)
         {
             //verify OS version
-            int iExcelMajorVersion = int.Parse(System.Environment.OSVersion.Version.Major.ToString());
+            int osMajorVersion = System.Environment.OSVersion.Version.Major;
             //if the OS is too old then report the requirement
-            if (iExcelMajorVersion < 6)
+            if (osMajorVersion < 6)
             {
                 MessageBox.Show(ResourceStrings.GetMessage24(), ResourceStrings.GetMessage30(), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
@@ -355,18 +354,18 @@ namespace LogonReporter
                 {
                     try
                     {                        
-                        FolderScanner evu = new FolderScanner(m_Filename);
+                        FolderScanner scanner = new FolderScanner(m_RepositoryPath);
 
-                        List<string> events = evu.ListFilesInSubfolder(selectedSource);
+                        List<string> events = scanner.ListFilesInSubfolder(selectedSource);
 
-                        List<EventFileInfo> evlist =
+                        List<EventFileInfo> eventFiles =
                           events.ConvertAll(new Converter<string, EventFileInfo>(CreateEventLogContents));
 
-                        LogFileReportTask elr = new LogFileReportTask(evlist, dialog.FileName, m_DateTime_start.Value, m_DateTime_end.Value);
+                        LogFileReportTask reportTask = new LogFileReportTask(eventFiles, dialog.FileName, m_DateTime_start.Value, m_DateTime_end.Value);
 
-                        bool xls_result =  elr.RunWithProgress();
+                        bool created = reportTask.RunWithProgress();
                         
-                        if ((xls_result) && File.Exists(dialog.FileName))
+                        if (created && File.Exists(dialog.FileName))
                         {
                             OpenExcel(dialog.FileName);
                         }  
