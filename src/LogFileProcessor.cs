@@ -19,7 +19,7 @@ static class LogFileProcessor
 	/// Cache shared by all calls, mapping each address seen to its resolved name, or to itself when
 	/// resolution failed, so each address is looked up at most once per process.
 	/// </summary>
-	private static Hashtable ResoleIP = new Hashtable();
+	private static Hashtable ResolvedNames = new Hashtable();
 
 	private static void BeginUsing( IEnumerable<EventFilesProcessing.EventRewriter> col, string path )
 	{
@@ -47,29 +47,26 @@ static class LogFileProcessor
 
 	public static void ProcessFiles( IEnumerable<string> files, ICollection<EventFilesProcessing.EventRewriter> rewriters )
 	{
-		string path = null;
 		int counter = 0;
 
 		try
 		{
 			foreach ( string file in files )
 			{
-				path = file;
-
 				try
 				{
 					// Rewriters are begun before the existence check, so a missing or empty path
 					// still gets a matching EndUsing and PostExecutionActions from the finally
 					// block.
-					BeginUsing( rewriters, path );
-					if ( String.IsNullOrEmpty( path ) || !File.Exists( path ) )
+					BeginUsing( rewriters, file );
+					if ( String.IsNullOrEmpty( file ) || !File.Exists( file ) )
 					{
 						continue;
 					}
 
 					// Each file is read as gzip text, one record per line; blank lines are counted
 					// but not passed on.
-					using ( FileStream fs = new FileStream( path, FileMode.Open, FileAccess.Read ) )
+					using ( FileStream fs = new FileStream( file, FileMode.Open, FileAccess.Read ) )
 					{
 						using ( GZipInputStream zip = new GZipInputStream( fs ) )
 						{
@@ -115,24 +112,21 @@ static class LogFileProcessor
 
 	public static void ProcessFilesWithNameResolution( List<string> files, List<EventFilesProcessing.EventRewriter> rewriters, bool resolveIP )
 	{
-		string path = null;
 		int counter = 0;
 
 		try
 		{
 			foreach ( string file in files )
 			{
-				path = file;
-
 				try
 				{
-					BeginUsing( rewriters, path );
-					if ( String.IsNullOrEmpty( path ) || !File.Exists( path ) )
+					BeginUsing( rewriters, file );
+					if ( String.IsNullOrEmpty( file ) || !File.Exists( file ) )
 					{
 						continue;
 					}
 
-					using ( FileStream fs = new FileStream( path, FileMode.Open, FileAccess.Read ) )
+					using ( FileStream fs = new FileStream( file, FileMode.Open, FileAccess.Read ) )
 					{
 						using ( GZipInputStream zip = new GZipInputStream( fs ) )
 						{
@@ -202,24 +196,24 @@ static class LogFileProcessor
 				stringBuilder.Append( parts[0] );
 				stringBuilder.Append( '~' );
 
-				if ( !ResoleIP.Contains( parts[1] ) )
+				if ( !ResolvedNames.Contains( parts[1] ) )
 				{
 					string strResolvedIP;
 
 					if ( AD_Utils.ResolveIP( parts[1], out strResolvedIP ) )
 					{
-						ResoleIP[parts[1]] = strResolvedIP;
+						ResolvedNames[parts[1]] = strResolvedIP;
 						stringBuilder.Append( strResolvedIP );
 					}
 					else
 					{
-						ResoleIP[parts[1]] = parts[1];
+						ResolvedNames[parts[1]] = parts[1];
 						stringBuilder.Append( parts[1] );
 					}
 				}
 				else
 				{
-					stringBuilder.Append( ResoleIP[parts[1]].ToString() );
+					stringBuilder.Append( ResolvedNames[parts[1]].ToString() );
 				}
 			}
 			else
