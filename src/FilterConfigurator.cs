@@ -28,7 +28,7 @@ static class FilterConfigurator
         foreach (LogonReporter.Filter filter in filters)
         {
             currentFilter = current.AddIncludingFilter();
-            Initilize(ref currentFilter, filter);
+            Initialize(ref currentFilter, filter);
 
             // Each event log is added once, however many filters name it.
             if(!logs.Contains( filter.EventLog))
@@ -39,7 +39,7 @@ static class FilterConfigurator
 
         foreach (string log in logs)
         {
-            IECEventLog logToAdd = (IECEventLog)current.AddLog();
+            IECEventLog logToAdd = current.AddLog();
             logToAdd.Name = log;
         }
 
@@ -61,11 +61,10 @@ static class FilterConfigurator
     public static void SaveFiltersToDefaultFile(string str)
     {
         string path = ResourceStrings.GetDefaultFilePath();
-        string content = str;
-        XmlUtility.WriteToFile(content, path);
+        XmlUtility.WriteToFile(str, path);
     }
 
-    static void Initilize(ref EventCollectorLib.Filter aDestination, LogonReporter.Filter aDataSource)
+    static void Initialize(ref EventCollectorLib.Filter aDestination, LogonReporter.Filter aDataSource)
     {
         Guid guid = aDataSource.GUID;
 
@@ -101,7 +100,6 @@ static class FilterConfigurator
     /// </summary>
     public static bool HasFlags(uint aSource, uint anOther)
     {
-        uint bitsToCompare = anOther;
-        return (bitsToCompare == (anOther & aSource));
+        return (anOther == (anOther & aSource));
     }
 }

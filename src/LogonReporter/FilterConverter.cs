@@ -18,14 +18,12 @@ namespace LogonReporter
         /// </summary>
         public static void ConvertFiltersToNative(IEnumerable<Filter> sourceFilters, Filters targetFilters)
         {
-            //1) convert filters to native
-            //2) apply filters to native log
             List<string> logNames = new List<string>();
             foreach (Filter f in sourceFilters)
             {
                 if (!logNames.Contains(f.EventLog))
                     logNames.Add(f.EventLog);
-                AddFilterToNertiveGroup(f, targetFilters);
+                AddFilterToNativeGroup(f, targetFilters);
             }
 
             foreach (string sLog in logNames)
@@ -36,18 +34,15 @@ namespace LogonReporter
             targetFilters.UseFilter = true;
             targetFilters.Commit();
         }
-        private static void AddFilterToNertiveGroup(Filter sourceFilter, Filters targetFilters)
+        private static void AddFilterToNativeGroup(Filter sourceFilter, Filters targetFilters)
         {
-            int n = sourceFilter.EventID;
-
-            EventCollectorLib.Filter filterTarget = null;
-            filterTarget = targetFilters.AddIncludingFilterEx(0);
+            EventCollectorLib.Filter filterTarget = targetFilters.AddIncludingFilterEx(0);
             filterTarget.Computer = sourceFilter.Computer;
             filterTarget.Description = sourceFilter.Description;
             filterTarget.DisplayName = sourceFilter.Name;
             filterTarget.EventLog = sourceFilter.EventLog;
             // Passed as decimal text: 100 becomes "100".
-            filterTarget.EventID = n.ToString();
+            filterTarget.EventID = sourceFilter.EventID.ToString();
             filterTarget.EventType = (uint)sourceFilter.EventType;
             filterTarget.Flags = (uint)sourceFilter.Flags;
             filterTarget.EventCategory = (uint)sourceFilter.EventCategory;

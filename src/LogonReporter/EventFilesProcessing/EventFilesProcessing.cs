@@ -58,7 +58,7 @@ namespace LogonReporter.EventFilesProcessing
 
             // The line is rewritten before filtering, so the written record carries the padded
             // strings.
-            if (_increaseISEventIDs.Contains(record.EventID)) EncreaseIS(record, ref line);
+            if (_increaseISEventIDs.Contains(record.EventID)) IncreaseIS(record, ref line);
             if (_updateUILogoffISEventIDs.Contains(record.EventID)) UpdateUserInitiativeLogoffIS(record, ref line);
 
             // filter out if needed; an empty omit list keeps every record
@@ -86,7 +86,7 @@ namespace LogonReporter.EventFilesProcessing
         /// IS01..ISnn. It then pads to 14 with "N/A"; for example, 3 strings become IS01..IS03 plus
         /// IS04..IS14 set to N/A. Two-digit numbering keeps IS09 before IS10.
         /// </summary>
-        public static void EncreaseIS(NLREventRecord rec, ref string line)
+        public static void IncreaseIS(NLREventRecord rec, ref string line)
         {
             if (rec.Strings != null)
             {
