@@ -169,7 +169,7 @@ static class ComputerLookup
                     Trace.TraceInformation("  DC fetched: {0} ...", dcName);
             }
 
-            DirectoryEntry de = new DirectoryEntry() { Path = @"LDAP://" + domain + string.Empty };
+            DirectoryEntry de = new DirectoryEntry() { Path = @"LDAP://" + domain };
             if (Program.TraceLevel > 3)
                 Trace.TraceInformation("  entry path for machines list: {0} ", de.Path);
 
@@ -286,7 +286,7 @@ static class ComputerLookup
         {
             using (DirectoryEntry de = new DirectoryEntry())
             {
-                de.Path = @"LDAP://" + server + string.Empty;
+                de.Path = @"LDAP://" + server;
                 using (DirectorySearcher ds = new DirectorySearcher(de))
                 {
                     ds.Filter = string.Format("(&(ObjectClass=user)(name={0}))", EscapeLdapFilterValue(shortName));

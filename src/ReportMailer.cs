@@ -103,8 +103,7 @@ internal sealed class ReportMailer
 				}
 				catch (Exception e)
 				{
-					string message = Strings.EmailError;
-					Trace.TraceWarning(message, email, e );
+					Trace.TraceWarning(Strings.EmailError, email, e );
 				}
 			}
 		}

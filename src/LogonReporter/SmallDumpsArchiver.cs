@@ -91,7 +91,7 @@ namespace LogonReporter
 					}
 					#endregion
 
-					string newFile = ReportFilesWork(item.Value);
+					string newFile = MergeFiles(item.Value);
 
 					if (!string.IsNullOrEmpty(newFile))
                         result.Add(newFile);
@@ -101,7 +101,7 @@ namespace LogonReporter
 			return result;
 		}
 
-		private static string ReportFilesWork(IList<EventFileInfo> files)
+		private static string MergeFiles(IList<EventFileInfo> files)
 		{
 			// With one file there is nothing to merge, so its path is returned unchanged and
 			// nothing is written.
@@ -125,11 +125,11 @@ namespace LogonReporter
 
 			packedFilename = Path.Combine(Path.GetDirectoryName(from.FilePath), packedFilename);
 			
-			string summFilename = packedFilename + ".txt";
+			string mergedFilename = packedFilename + ".txt";
 			int totalEvents = 0;
 			
 			// Each line copied from a source file is counted as one event.
-			using (StreamWriter writer = new StreamWriter(summFilename))
+			using (StreamWriter writer = new StreamWriter(mergedFilename))
 			{
 				foreach (EventFileInfo item in files)
 				{
@@ -157,9 +157,9 @@ namespace LogonReporter
 
 			#region packfile packedFilename 2 filename
 			IFileCompress compressor = new FileCompressClass();
-			compressor.PackFile(summFilename, packedFilename);
+			compressor.PackFile(mergedFilename, packedFilename);
 
-			File.Delete(summFilename);
+			File.Delete(mergedFilename);
 
 			// Source files are deleted only after the packed archive is confirmed to exist, so a
 			// failed pack leaves them in place.
@@ -171,8 +171,7 @@ namespace LogonReporter
 				}
 			}
 
-			string trace_str = "New archive file created. {0}({1}) Events = {2} Source files = {3}";
-			Trace.TraceInformation(String.Format(trace_str, from.Computer, from.Category, totalEvents, files.Count));
+			Trace.TraceInformation(String.Format("New archive file created. {0}({1}) Events = {2} Source files = {3}", from.Computer, from.Category, totalEvents, files.Count));
 			#endregion
 
 			// A pack that wrote no archive gives no file; the source files are still in place.
