@@ -81,11 +81,11 @@ internal sealed class ReportMailer
 		// The subject is formatted into the opening HTML, then the body sits between fixed begin
 		// and end fragments and the server line, in this order.
 		string html = String.Format( ResourceStrings.GetSubjectFormat(), aSubject );
-		html += ResourceStrings.GetMessage50();
+		html += ResourceStrings.GetHtmlEmailBodyBegin();
 		html += aBodyEmail;
 		html += String.Format( ResourceStrings.GetServerFormat(), AD_Utils.GetServer() );
-		html += ResourceStrings.GetMessage49();
-		html += ResourceStrings.GetMessage48();
+		html += ResourceStrings.GetHtmlEmailBodyEnd();
+		html += ResourceStrings.GetHtmlEmailEnd();
 
 
 		// Each recipient gets a separate message, so one failing address is logged and the rest

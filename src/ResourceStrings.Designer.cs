@@ -247,7 +247,7 @@ internal sealed class ResourceStrings {
         return GetResourceManager().GetString("Message47", resourceCulture);
     }
     
-    internal static string GetMessage48() {
+    internal static string GetHtmlEmailEnd() {
         return GetResourceManager().GetString("HtmlEmailEnd", resourceCulture);
     }
     
@@ -255,11 +255,11 @@ internal sealed class ResourceStrings {
         return GetResourceManager().GetString("HtmlEmailBegin", resourceCulture);
     }
     
-    internal static string GetMessage49() {
+    internal static string GetHtmlEmailBodyEnd() {
         return GetResourceManager().GetString("HtmlEmailBody_End", resourceCulture);
     }
     
-    internal static string GetMessage50() {
+    internal static string GetHtmlEmailBodyBegin() {
         return GetResourceManager().GetString("HtmlEmailBody_Begin", resourceCulture);
     }
     
