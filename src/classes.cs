@@ -393,8 +393,8 @@ sealed class GzipLogReader : IDisposable
 /// </summary>
 sealed class LogFileReportTask : ILongTask
 {
-    private List<EventFileInfo> datetimeIntervals;
-    private string eventDataFolder;
+    private List<EventFileInfo> eventFiles;
+    private string outputFile;
     private DateTime startDt;
     private DateTime endDt;
     private ProgressBarF progressBarControl;
@@ -402,10 +402,10 @@ sealed class LogFileReportTask : ILongTask
     private bool skipped;
     private string error;
 
-    public LogFileReportTask(List<EventFileInfo> datetimeIntervals, string eventDataFolder, DateTime startDt, DateTime endDt)
+    public LogFileReportTask(List<EventFileInfo> eventFiles, string outputFile, DateTime startDt, DateTime endDt)
     {
-        this.datetimeIntervals = datetimeIntervals;
-        this.eventDataFolder = eventDataFolder;
+        this.eventFiles = eventFiles;
+        this.outputFile = outputFile;
         this.startDt = startDt;
         this.endDt = endDt;
     }
@@ -456,20 +456,20 @@ sealed class LogFileReportTask : ILongTask
             // Stays true unless at least one record falls within the range.
             skipped = true;
 
-            using (EvtFile evtFile = new EvtFile(eventDataFolder, startDt, endDt))
+            using (EvtFile evtFile = new EvtFile(outputFile, startDt, endDt))
             {
-                for (int i = 0; i < datetimeIntervals.Count; i++)
+                for (int i = 0; i < eventFiles.Count; i++)
                 {
-                    EventFileInfo dtInterval = datetimeIntervals[i];
-                    progressBarControl.ShowTitle(string.Format("{0} / {1}", i + 1, datetimeIntervals.Count));
+                    EventFileInfo eventFile = eventFiles[i];
+                    progressBarControl.ShowTitle(string.Format("{0} / {1}", i + 1, eventFiles.Count));
 
                     // An archive is used if it starts or ends inside the range, or covers the
                     // whole range; all bounds are inclusive.
-                    if ((dtInterval.StartTime >= startDt && dtInterval.StartTime <= endDt)
-                        || (dtInterval.EndTime >= startDt && dtInterval.EndTime <= endDt)
-                        || (dtInterval.StartTime <= startDt && dtInterval.EndTime >= endDt))
+                    if ((eventFile.StartTime >= startDt && eventFile.StartTime <= endDt)
+                        || (eventFile.EndTime >= startDt && eventFile.EndTime <= endDt)
+                        || (eventFile.StartTime <= startDt && eventFile.EndTime >= endDt))
                     {
-                        CompressedFile logonDataFile = new CompressedFile(dtInterval.FilePath);
+                        CompressedFile logonDataFile = new CompressedFile(eventFile.FilePath);
                         string processedFileName = logonDataFile.BeginUsingWithSharpZipLib();
 
                         long fileLen = new FileInfo(processedFileName).Length;

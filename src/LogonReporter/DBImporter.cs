@@ -23,8 +23,8 @@ namespace LogonReporter
 
         string strErrMsg = string.Empty;
 
-        DateTime df;
-        DateTime dt;
+        DateTime dateFrom;
+        DateTime dateTo;
 
         ELM_DBSaver saver;
 
@@ -378,15 +378,15 @@ namespace LogonReporter
         {
             // Strips the time of day so the range starts at local midnight, then converts to UTC.
             // Example: 5 Mar 14:30 local becomes 5 Mar 00:00 local before conversion.
-            df = dtpFrom.Value.Subtract(dtpFrom.Value.TimeOfDay);
-            df = df.ToUniversalTime();
+            dateFrom = dtpFrom.Value.Subtract(dtpFrom.Value.TimeOfDay);
+            dateFrom = dateFrom.ToUniversalTime();
 
-            dt = dtpTo.Value.Subtract(dtpTo.Value.TimeOfDay);
+            dateTo = dtpTo.Value.Subtract(dtpTo.Value.TimeOfDay);
             // Extends the end by 23:59:59 so the whole last day is included.
-            dt = dt.Add(new TimeSpan(0, 23, 59, 59));
-            dt = dt.ToUniversalTime();
+            dateTo = dateTo.Add(new TimeSpan(0, 23, 59, 59));
+            dateTo = dateTo.ToUniversalTime();
             /// compare dates 
-            TimeSpan tmspan = dt - df;
+            TimeSpan tmspan = dateTo - dateFrom;
             // A negative span means the end is before the start, and nothing is imported.
             if (tmspan.Ticks < 0)
             {
@@ -443,8 +443,8 @@ namespace LogonReporter
         {
             FolderScanner scanner = new FolderScanner(ti.FullRepositoryPath);
             List<string> lstall = scanner.ListFilesInSubfolder(cbYear.SelectedItem.ToString());
-            // A file is kept when its start or end time falls within df..dt, or it spans the whole
-            // range. Files that cannot be read are traced and left out.
+            // A file is kept when its start or end time falls within dateFrom..dateTo, or it spans
+            // the whole range. Files that cannot be read are traced and left out.
             List<string> lst = lstall.FindAll(delegate(string p)
             {
                 EventFileInfo lobj;
@@ -454,9 +454,9 @@ namespace LogonReporter
                     lobj = new EventFileInfo(p);
                 
                     fDateIsBetween =
-                        Repository.IsDateBetween(lobj.StartTime, df, dt) ||
-                        Repository.IsDateBetween(lobj.EndTime, df, dt) ||
-                        (lobj.StartTime <= df && lobj.EndTime >= dt);
+                        Repository.IsDateBetween(lobj.StartTime, dateFrom, dateTo) ||
+                        Repository.IsDateBetween(lobj.EndTime, dateFrom, dateTo) ||
+                        (lobj.StartTime <= dateFrom && lobj.EndTime >= dateTo);
                     
                     string msg = fDateIsBetween ? "Selected" : "Excluded as date not in range";
                     Trace.TraceInformation("{0}: {1}", msg, p);
@@ -473,7 +473,7 @@ namespace LogonReporter
         }
         void ImportWrapper()
         {
-            Trace.TraceInformation("Importing data between: " + df.ToString() + " AND " + dt.ToString());
+            Trace.TraceInformation("Importing data between: " + dateFrom.ToString() + " AND " + dateTo.ToString());
 
             try
             {
@@ -491,7 +491,7 @@ namespace LogonReporter
                         saver.ClearLogPaths();
                     }
                     saver.AddLogPaths(lst);
-                    saver.SetDateFilter(df, dt);
+                    saver.SetDateFilter(dateFrom, dateTo);
 
                     // saver.pBar must be set before Do runs the task, because RunTask calls
                     // Complete on it.

@@ -122,7 +122,7 @@ namespace LogonReporter
         /// Opens the generated-reports page of the report manager. The page is reached only in the
         /// full version and only when the option is enabled for the "Business Recorder" database.
         /// </summary>
-        private void OnOpen_EV_Became_Profile(object sender, LinkLabelLinkClickedEventArgs e)
+        private void OnOpenGeneratedReports(object sender, LinkLabelLinkClickedEventArgs e)
         {                       
             m_Link_Open_EV.LinkVisited = true;
             try
@@ -359,7 +359,7 @@ namespace LogonReporter
                         List<string> events = scanner.ListFilesInSubfolder(selectedSource);
 
                         List<EventFileInfo> eventFiles =
-                          events.ConvertAll(new Converter<string, EventFileInfo>(CreateEventLogContents));
+                          events.ConvertAll(new Converter<string, EventFileInfo>(CreateEventFileInfo));
 
                         LogFileReportTask reportTask = new LogFileReportTask(eventFiles, dialog.FileName, m_DateTime_start.Value, m_DateTime_end.Value);
 
@@ -416,7 +416,7 @@ namespace LogonReporter
             this.m_Link_Open_EV.TabIndex = 9;
             this.m_Link_Open_EV.TabStop = true;
             this.m_Link_Open_EV.Text = "Windows event log management";
-            this.m_Link_Open_EV.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.OnOpen_EV_Became_Profile);
+            this.m_Link_Open_EV.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.OnOpenGeneratedReports);
             // 
             // m_Link_Open_EV_Professional
             // 
@@ -499,7 +499,7 @@ namespace LogonReporter
         /// Converter used to wrap each file path from the selected category in an EventFileInfo for
         /// the report task.
         /// </summary>
-        private static EventFileInfo CreateEventLogContents(string str) { return new EventFileInfo(str); }
+        private static EventFileInfo CreateEventFileInfo(string str) { return new EventFileInfo(str); }
         #endregion
 
     }
