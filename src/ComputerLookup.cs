@@ -88,7 +88,7 @@ static class ComputerLookup
     /// Returns upper-cased names of all computer objects under the domain DN; any failure leaves
     /// the list empty or partial.
     /// </summary>
-    public static List<string> GetComputerNamesInOu(string domain)
+    public static List<string> GetComputerNamesInOu(string ou)
     {
         string domainDn = null;
         DirectoryEntry entry = null;
@@ -99,7 +99,7 @@ static class ComputerLookup
         try
         {
 
-            domainDn = GetDomainDn(domain);
+            domainDn = GetDomainDn(ou);
             entry = new DirectoryEntry(@"LDAP://" + domainDn);
 
             using (entry)

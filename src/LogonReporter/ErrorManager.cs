@@ -143,10 +143,10 @@ namespace LogonReporter
 
                     foreach (CollectorError pr in collector_errors)
                     {
-                        const string regular_sell_style = "<td style=\"";
+                        const string regular_cell_style = "<td style=\"";
                         const string even_line_style = "padding:0px 5px 0px 5px; font-weight:normal; color:#000000; font-family: \'Verdana\' , sans-serif; font-size:x-small; border-bottom-style: solid; border-bottom-width: 1px; border-bottom-color: #ececec; background-color:#e4e4e4";
                         const string odd_line_style = "padding:0px 5px 0px 5px; font-weight:normal; color:#000000; font-family: \'Verdana\' , sans-serif; font-size:x-small; border-bottom-style: solid; border-bottom-width: 1px; border-bottom-color: #ececec; background-color:#ffffff";
-                        string tag_style = regular_sell_style + (isevenline ? even_line_style : odd_line_style) + "\">";  // <td style="padding:0px 5px 0px 5px; font-weight:normal; color:#000000; font-family: 'Verdana' , sans-serif; font-size:x-small; border-bottom-style: solid; border-bottom-width: 1px; border-bottom-color: #ececec; background-color:#ffffff">
+                        string tag_style = regular_cell_style + (isevenline ? even_line_style : odd_line_style) + "\">";  // <td style="padding:0px 5px 0px 5px; font-weight:normal; color:#000000; font-family: 'Verdana' , sans-serif; font-size:x-small; border-bottom-style: solid; border-bottom-width: 1px; border-bottom-color: #ececec; background-color:#ffffff">
 
                         result.Append("<tr>");
                         result.Append(tag_style);

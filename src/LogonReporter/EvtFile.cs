@@ -120,14 +120,13 @@ namespace LogonReporter
         /// </summary>
         private bool SaveEvent(string strRecord)
         {
-            int l = strRecord.Length;
             int Nstart = 0, Nend = 0;
             bool source = false,time = false, eventCode = false;
             bool eventID = false, eventType = false, category = false;
             bool eventSource = false, eventComputer = false, ESID = false;
             record = new LogonReporter.EventProcessing.NLREventRecord();
 
-            for (int i = 0; i < l; i++)
+            for (int i = 0; i < strRecord.Length; i++)
             {
                 if (strRecord[i] == '~')
                     Nend = i + 1;
