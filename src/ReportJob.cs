@@ -33,11 +33,11 @@ using LogonReporter.EventFilesProcessing;
 					return;
 				}
 				string[] files = Directory.GetFiles(rootPath, "*.ev*", SearchOption.AllDirectories);
-				foreach (string text in files) {
+				foreach (string file in files) {
 					try {
-						File.Delete(text);
+						File.Delete(file);
 					} catch (Exception ex) {
-						Trace.TraceError("Error on deleting " + text + ": " + ex.Message);
+						Trace.TraceError("Error on deleting " + file + ": " + ex.Message);
 					}
 				}
 			} catch (Exception ex2) {
@@ -435,11 +435,11 @@ using LogonReporter.EventFilesProcessing;
 						item.Server = report.m_strServer;
 						item.EventLog = report.m_strEventLog;
 						if (!isInformational && !hasNoWarning) {
-							string text = Strings.error_and_warning;
+							string format = Strings.error_and_warning;
 							if (strErrorText.EndsWith(Strings.sentence_end)) {
-								text = Strings.sentence_and_warning;
+								format = Strings.sentence_and_warning;
 							}                            
-							item.Message = string.Format(text, strErrorText, strWarning);
+							item.Message = string.Format(format, strErrorText, strWarning);
 						} else if (isInformational && !hasNoWarning) {
 							item.Message = strWarning;
 						} else if (!isInformational) { 
@@ -568,10 +568,10 @@ using LogonReporter.EventFilesProcessing;
 	             if (key.GetValue("useLocalTime") == null)
 	                	Registry.SetValue(key.Name,"useLocalTime", 0);
 		
-		            int flag;
+		            int useLocalTime;
                	// Only a value of 1 adds the rewriter and switches ProcessELMLogs to the external
                	// loader.
-               	if (int.TryParse(key.GetValue("useLocalTime", string.Empty).ToString(), out flag) && flag == 1) {
+               	if (int.TryParse(key.GetValue("useLocalTime", string.Empty).ToString(), out useLocalTime) && useLocalTime == 1) {
         	            rewriters.Add(new EventFileRewriter());
         	            m_hasLoader = true;	            	
 	            } 
