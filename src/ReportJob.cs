@@ -474,16 +474,16 @@ using LogonReporter.EventFilesProcessing;
 		private EventCollectorLib.Filters _initFilter() {
 			// The filter XML is written to the user's TEMP folder and reloaded by the native
 			// filter object.
-			string fp = System.Environment.GetEnvironmentVariable(
+			string filterPath = System.Environment.GetEnvironmentVariable(
                     Strings.temp,
                     EnvironmentVariableTarget.User) ?? Path.GetTempPath();
-            fp = Path.Combine(fp, Strings.xmlFile);
-            XmlUtility.WriteToFile(ResourceStrings.GetMessage63(), fp);			
-			EventCollectorLib.Filters filter = new EventCollectorLib.FiltersClass();
-			filter.Init(fp);
+            filterPath = Path.Combine(filterPath, Strings.xmlFile);
+            XmlUtility.WriteToFile(ResourceStrings.GetMessage63(), filterPath);			
+			EventCollectorLib.Filters nativeFilters = new EventCollectorLib.FiltersClass();
+			nativeFilters.Init(filterPath);
 			var filters = FilterFactory.BuildFilters(m_Task.CollectConfiguration); 
-            FilterConverter.ConvertFiltersToNative(filters, filter);
-	        return filter;
+            FilterConverter.ConvertFiltersToNative(filters, nativeFilters);
+	        return nativeFilters;
 		}
         
         private List<string> GetDomainDCs(ComputerType computerType) {
